@@ -758,8 +758,7 @@ namespace CDPM_CFG
         #region set baud/parity
         /// <summary>
         /// Writes parity as the high byte and baud as the low byte of one register. The arguments
-        /// are the values the device expects, and the UI combos are updated from comboParam and
-        /// comboParam1 on success.
+        /// are the values the device expects, and the UI combos are set to them on success.
         /// </summary>
         private void set_baud_modbus(int baud, int parity)
         {
@@ -791,8 +790,8 @@ namespace CDPM_CFG
                         {
                             labelsuccess.Text = "Success";
                             // set the values in the box
-                            comboBaud.SelectedIndex = comboParam.SelectedIndex;
-                            cboParity.SelectedIndex = comboParam1.SelectedIndex;
+                            comboBaud.SelectedIndex = baud;
+                            cboParity.SelectedIndex = parity;
                             // requires disconnect and reconnect
                             set_connected(false);
                         }

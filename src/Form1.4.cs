@@ -591,7 +591,8 @@ namespace CDPM_CFG
             try {
 
                 //Byte replacement for parity errors, just use a '?' in the string if there is a parity error on an incoming character
-                serialPort1.ParityReplace = (Byte)63;
+                // (Mono's SerialPort does not implement ParityReplace and throws.)
+                try { serialPort1.ParityReplace = (Byte)63; } catch (NotImplementedException) { }
 
                 //Close the port if it is open, so we can change parameters
                 if (serialPort1.IsOpen)
@@ -1275,7 +1276,7 @@ namespace CDPM_CFG
                             if (test_result == 0)
                             {
                                 /* Good send .. show green check mark */
-                                pbcheckmark.Load(Application.StartupPath + "\\checkmark.gif");
+                                pbcheckmark.Load(System.IO.Path.Combine(Application.StartupPath, "checkmark.gif"));
                                 this.lblSendSuccess.Text = "Success";
                             }
                         }
@@ -1291,7 +1292,7 @@ namespace CDPM_CFG
                 if (test_result > 0)
                 {
                     /* Bad send .. show X */
-                    pbcheckmark.Load(Application.StartupPath + "\\redx.gif");
+                    pbcheckmark.Load(System.IO.Path.Combine(Application.StartupPath, "redx.gif"));
                     this.lblSendSuccess.Text = "FAILED .. see messages";
                 }
                 pbcheckmark.Visible = true;
@@ -1400,7 +1401,7 @@ namespace CDPM_CFG
                         //Now do a readback/compare to make sure it accepted the values
                         if(check_readback(textBoxScale.Text, textBoxPrescale.Text, textBoxPostscale.Text))
                             {
-                                pbcheckmark.Load(Application.StartupPath + "\\checkmark.gif");
+                                pbcheckmark.Load(System.IO.Path.Combine(Application.StartupPath, "checkmark.gif"));
                                 this.lblSendSuccess.Text = "Success";
                                 if (this.checkBoxNV.Checked)
                                     set_user_entries_prinovan();

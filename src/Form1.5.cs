@@ -167,8 +167,8 @@ namespace CDPM_CFG
                     if (cboProtocol.SelectedIndex == 1)   //Versalent
                     {
                         populate_parameters_versalent(true);
-                        get_model_versalent(true);
-                        get_serial_versalent(true);
+                        get_model_prinovan(true);
+                        get_serial_prinovan(true);
                         populate_entry_fields_versalent(true);
                     }
                     else                                 //Modbus

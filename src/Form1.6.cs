@@ -300,7 +300,7 @@ namespace CDPM_CFG
                     //
                     // Factory Parameters
                     //
-                    if (!get_factory_params_versalent())
+                    if (!get_factory_params_prinovan())
                     {
                         Add2Errors("Error getting factory parameters");
                         test_error_count++;
@@ -311,7 +311,7 @@ namespace CDPM_CFG
                     //
                     // Model Number
                     //
-                    if (get_model_versalent(true) == "")
+                    if (get_model_prinovan(true) == "")
                     {
                         Add2Errors("Error getting model");
                         test_error_count++;
@@ -321,7 +321,7 @@ namespace CDPM_CFG
                     //
                     // Serial Number
                     //
-                    if (get_serial_versalent(true) == false)
+                    if (get_serial_prinovan(true) == false)
                     {
                         Add2Errors("Error getting serial");
                         test_error_count++;
@@ -1021,9 +1021,9 @@ namespace CDPM_CFG
             {
                 EventArgs e = new EventArgs();
 
-                set_brightness_versalent(3);   // Set Brightness
-                set_annunciator_versalent(1); // Set loop power  1 = continuous
-                set_baud_versalent(4, 0);
+                set_brightness_prinovan(3);   // Set Brightness
+                set_annunciator_prinovan(1); // Set loop power  1 = continuous
+                set_baud_prinovan(4, 0);
 
                 //Save to flash
                 this.button1_Click_2(this, e);    // Save to Flash
@@ -1033,11 +1033,11 @@ namespace CDPM_CFG
                 {
                     // 255 is at or above 248, so this unit will then be addressed without an
                     // address byte.
-                    change_unit_address_versalent(255);
+                    change_unit_address_prinovan(255);
                 }
                 else
                 {
-                    change_unit_address_versalent(1);
+                    change_unit_address_prinovan(1);
                 }
                 //Save to flash
                 this.button1_Click_2(this, e);    // Save to Flash

@@ -182,6 +182,7 @@ namespace CDPM_CFG
                     // a pair from the same index.
                     RangeLimitLow = rlim.GetLowLimit(comboBoxHWrange.SelectedIndex);
                     RangeLimitHigh = rlim.GetHighLimit(comboBoxHWrange.SelectedIndex);
+                    runit();
                 }
                 catch (Exception excep)
                 {

@@ -18,10 +18,9 @@ namespace CDPM_CFG
                 hh = (UInt16)(hh ^ data[i]);
                 for (j = 0; j < 8; j++)
                 {
-                    hh = (UInt16)(hh >> 1);
                     if ((hh & 0x0001) == 0x01)
                     {
-                        hh = (UInt16)(hh ^ 0xA001);
+                        hh = (UInt16)((hh >> 1) ^ 0xA001);
                     }
                     else
                     {
