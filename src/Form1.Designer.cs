@@ -107,7 +107,7 @@ namespace CDPM_CFG
             this.labelStatus = new System.Windows.Forms.Label();
             this.listStatus = new System.Windows.Forms.ListBox();
             this.webBrowser1 = new System.Windows.Forms.WebBrowser();
-            this.serialPort1 = new System.IO.Ports.SerialPort(this.components);
+            this.serialPort1 = new CDPM_CFG.SerialLine(this.components);
             this.timer1 = new System.Windows.Forms.Timer(this.components);
             this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
             this.SuspendLayout();
@@ -745,7 +745,7 @@ namespace CDPM_CFG
         private System.Windows.Forms.Label labelStatus;
         private System.Windows.Forms.ListBox listStatus;
         private System.Windows.Forms.WebBrowser webBrowser1;
-        private System.IO.Ports.SerialPort serialPort1;
+        private CDPM_CFG.SerialLine serialPort1;
         private System.Windows.Forms.Timer timer1;
         private System.Windows.Forms.SaveFileDialog saveFileDialog1;
     }

@@ -75,8 +75,7 @@ namespace CDPM_CFG.Tests
                 try
                 {
                     Meter.Reset(meter);
-                    File.Delete(Path.Combine(Application.StartupPath, "CDPM_CFG.cfg"));
-                    File.Delete(Path.Combine(Application.StartupPath, "CDPM_CFG.log"));
+                    Install();
                     app = new App();
                     body(app);
                 }
@@ -87,12 +86,40 @@ namespace CDPM_CFG.Tests
                 finally
                 {
                     if (app != null) app.Close();
+                    Uninstall();
                     done.Set();
                 }
             });
             Assert.True(done.WaitOne(TimeSpan.FromMinutes(3)), "the test did not finish");
             if (failure != null)
                 throw new Exception(failure.Message, failure);
+        }
+
+        /// <summary>
+        /// The program's folder, where its pages and images are shipped.
+        /// </summary>
+        public static readonly string ProgramDir = Path.GetDirectoryName(new Uri(typeof(Form1).Assembly.CodeBase).LocalPath);
+        static readonly string[] shipped = { "checkmark.gif", "redx.gif", "CDPMHardware.htm", "ConfigOverview.htm", "CDPMScaling.htm", "CDPMStarted.htm", "CDPMMultiple.htm" };
+
+        /// <summary>
+        /// Under the test host Application.StartupPath is the host's folder: the program's files
+        /// are put there for the test and taken away after it, with its settings and log.
+        /// </summary>
+        static void Install()
+        {
+            if (Application.StartupPath == ProgramDir)
+                return;
+            Uninstall();
+            foreach (string f in shipped)
+                File.Copy(Path.Combine(ProgramDir, f), Path.Combine(Application.StartupPath, f), true);
+        }
+
+        static void Uninstall()
+        {
+            if (Application.StartupPath == ProgramDir)
+                return;
+            foreach (string f in shipped.Concat(new[] { "CDPM_CFG.cfg", "CDPM_CFG.log" }))
+                File.Delete(Path.Combine(Application.StartupPath, f));
         }
 
         public App()
@@ -103,7 +130,9 @@ namespace CDPM_CFG.Tests
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
                 {
-                    Dialogs.Add(f.Text + ": " + string.Join(" ", All(f).Select(c => c.Text)));
+                    // Mono's message box draws its text itself: it is read from the form's fields
+                    Dialogs.Add(f.Text + ": " + string.Join(" ", f.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Where(x => x.FieldType == typeof(string)).Select(x => x.GetValue(f))));
                     f.Close();
                 }
             };
@@ -113,9 +142,16 @@ namespace CDPM_CFG.Tests
             Pump(300);
         }
 
-        static IEnumerable<Control> All(Control c)
+        /// <summary>
+        /// Closes the program, as a user would, and starts it again.
+        /// </summary>
+        public void Restart()
         {
-            return c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
+            Form.Close();
+            Form.Dispose();
+            Form = new Form1();
+            Form.Show();
+            Pump(300);
         }
 
         public void Close()
