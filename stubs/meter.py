@@ -239,6 +239,8 @@ class Meter:
             return me + f[1:6]
         if fn == 16:
             data = f[7:]
+            if reg not in (15, 17, 36) + ADMIN_REGS:
+                return err(2)
             if reg in ADMIN_REGS:
                 if data[:2] != struct.pack(">H", int(KEY)):
                     return err(3)
