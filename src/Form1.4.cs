@@ -489,16 +489,15 @@ namespace CDPM_CFG
                         {
                             this.labelsuccess.Text = "Success ..(must re-connect)";
 
-                            // After success the address box is filled from textBoxParam1, not from
-                            // new_adr. That text is read as hex, so in decimal mode it is parsed
-                            // as hex and shown in decimal.
+                            // After success the address box shows new_adr, in hex or decimal as
+                            // the radio buttons choose.
                             if (this.radHex.Checked)
                             {
-                                tbAddress.Text = this.textBoxParam1.Text;
+                                tbAddress.Text = new_adr.ToString("X2");
                             }
                             else
                             {
-                                int int_value = int.Parse(this.textBoxParam1.Text, System.Globalization.NumberStyles.HexNumber);
+                                int int_value = new_adr;
                                 tbAddress.Text = int_value.ToString();
                             }
                         }
