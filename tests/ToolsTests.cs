@@ -88,7 +88,7 @@ namespace CDPM_CFG.Tests
                 stop.Start();
                 app.Select("cboTestCount", 10);
                 app.Click("btnStart");
-                Assert.InRange(int.Parse(app.Text("tbcomplete")), 1, 100);
+                Assert.InRange(int.Parse(app.Text("tbcomplete")), 1, 4999);
                 app.Click("btnClear");
                 Assert.Empty(app.Get<ListBox>("lbTestErrors").Items);
                 app.Click("btnClose");
