@@ -497,8 +497,7 @@ namespace CDPM_CFG
                             }
                             else
                             {
-                                int int_value = new_adr;
-                                tbAddress.Text = int_value.ToString();
+                                tbAddress.Text = new_adr.ToString();
                             }
                         }
                         else
