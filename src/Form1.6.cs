@@ -1242,7 +1242,85 @@ namespace CDPM_CFG
 
         private bool recover_modbus()
         {
-            return false;
+            bool success = false;
+            int i = 0, j = 0, k = 0;
+            Modbus result = new Modbus();
+
+            try
+            {
+                lblRecoverSuccess.Visible = false;
+                pbRecover.Value = 0;
+                pbRecover.Maximum = comboBaud.Items.Count * comboPort.Items.Count * cboParity.Items.Count;
+
+                for (i = 0; i < comboPort.Items.Count; i++)
+                {
+                    Add2Status("Checking " + comboPort.Items[i].ToString() + " ..");
+                    delayms(10);
+
+                    try { if (serialPort1.IsOpen) serialPort1.Close(); }
+                    catch { }
+
+                    serialPort1.PortName = comboPort.Items[i].ToString();
+                    for (j = 0; j < comboBaud.Items.Count; j++)
+                    {
+                        for (k = 0; k < cboParity.Items.Count; k++)
+                        {
+                            delayms(10);
+
+                            if (this.pbRecover.Value < this.pbRecover.Maximum)
+                            {
+                                this.pbRecover.Value++;
+                            }
+
+                            if (serialPort1.IsOpen) serialPort1.Close();
+                            serialPort1.BaudRate = Convert.ToInt32(comboBaud.Items[j]);
+                            character_time = (11000 / serialPort1.BaudRate);
+                            if (character_time < 2)
+                            {
+                                character_time = 2;
+                            }
+                            serialPort1.Parity = lookup_parity(k);
+                            serialPort1.Open();
+
+                            // Any unit answers at the broadcast address 0xFF with its own address
+                            // in byte 0 of the reply.
+                            result = connect_modbus_protocol((byte)255);
+                            if (result.connection_result)
+                            {
+                                radHex.Checked = true;
+                                tbAddress.Text = ((byte)result.response_string[0]).ToString("X2");
+                                labelsuccess.Text = "";
+                                change_unit_address_modbus(1);
+                                if (labelsuccess.Text.StartsWith("Success"))
+                                {
+                                    lblRecoverSuccess.Text = "Success -- unit now at address 01";
+                                    success = true;
+                                    cboParity.SelectedIndex = k;
+                                    comboPort.SelectedIndex = i;
+                                    comboBaud.SelectedIndex = j;
+                                }
+                                else
+                                {
+                                    lblRecoverSuccess.Text = "FAILED .. could not change address";
+                                }
+                                lblRecoverSuccess.Visible = true;
+                                Add2Status(lblRecoverSuccess.Text);
+                                return success;
+                            }
+                            lblRecoverPercent.Text = ((pbRecover.Value * 100) / pbRecover.Maximum).ToString() + " %";
+                        }
+                    }
+                }
+                lblRecoverSuccess.Text = "FAILED .. no unit found";
+                lblRecoverSuccess.Visible = true;
+                Add2Status(lblRecoverSuccess.Text);
+                return success;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error trying to change address " + ex.Message);
+                return success;
+            }
         }  //recover_modbus()
 
 

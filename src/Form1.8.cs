@@ -129,6 +129,31 @@ namespace CDPM_CFG
         }
 
         /// <summary>
+        /// Drives the LED: after the link changes it blinks for 6 ticks while connected and then
+        /// stays lit; while not connected it stays hidden. Either way the timer then stops.
+        /// </summary>
+        private void timer1_Tick(object sender, EventArgs e)
+        {
+            try
+            {
+                flash_counter++;
+                if (CDPM_connected && flash_counter <= 6)
+                {
+                    pictureBox1.Visible = !pictureBox1.Visible;
+                }
+                else
+                {
+                    pictureBox1.Visible = CDPM_connected;
+                    timer1.Enabled = false;
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error flashing LED " + ex.Message);
+            }
+        }
+
+        /// <summary>
         /// Waits ms milliseconds while the form keeps handling its events.
         /// </summary>
         private void delayms(int ms)

@@ -572,7 +572,7 @@ namespace CDPM_CFG
             // gbNuclear
             this.gbNuclear.Controls.AddRange(new System.Windows.Forms.Control[] { this.btnRecover, this.button6, this.button2, this.pbRecover, this.progressBarSearch, this.lblRecoverPercent, this.lblRecoverSuccess });
             this.gbNuclear.Name = "gbNuclear";
-            this.gbNuclear.Location = new System.Drawing.Point(420, 32);
+            this.gbNuclear.Location = new System.Drawing.Point(420, 370);
             this.gbNuclear.Size = new System.Drawing.Size(380, 160);
             this.gbNuclear.Text = "Recover Address";
             this.gbNuclear.Visible = false;
@@ -627,6 +627,7 @@ namespace CDPM_CFG
             this.webBrowser1.Size = new System.Drawing.Size(380, 320);
             // timer1
             this.timer1.Interval = 500;
+            this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
             // saveFileDialog1
             this.saveFileDialog1.Filter = "Text files|*.txt|All files|*.*";
             // Form1

@@ -43,6 +43,20 @@ namespace CDPM_CFG.Tests
         }
 
         [Fact]
+        public void TheLedStaysLitAfterAConnectAndGoesWhenTheLinkDrops()
+        {
+            App.Run(app =>
+            {
+                app.Connect(App.RTU);
+                App.Pump(4000);
+                Assert.True(app.Get<PictureBox>("pictureBox1").Visible);
+                app.SetText("tbAddress", "02");
+                App.Pump(1000);
+                Assert.False(app.Get<PictureBox>("pictureBox1").Visible);
+            });
+        }
+
+        [Fact]
         public void WithBroadcastDisabledTheTextProtocolStillTriesNoAddress()
         {
             App.Run(app =>

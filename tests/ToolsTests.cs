@@ -133,6 +133,26 @@ namespace CDPM_CFG.Tests
             }, "address=9");
         }
 
+        [Theory]
+        [InlineData(App.RTU)]
+        [InlineData(App.ASCII)]
+        public void RecoverAddressUnderModbusSetsTheMeterBackToAddressOne(int protocol)
+        {
+            App.Run(app =>
+            {
+                app.Select("cboProtocol", protocol);
+                app.Login();
+                app.Menu("recoverAddressToolStripMenuItem");
+                app.Click("btnRecover");
+                Assert.Equal("Success -- unit now at address 01", app.Text("lblRecoverSuccess"));
+                Assert.Equal("01", app.Text("tbAddress"));
+                Assert.Equal("1", Meter.Get("address"));
+                app.Click("button1");
+                Assert.True(app.Connected);
+                Assert.Empty(app.Dialogs);
+            }, "address=42");
+        }
+
         [Fact]
         public void RawTestButtonsReachTheMeter()
         {
