@@ -1119,6 +1119,18 @@ namespace CDPM_CFG
             lblRecoverSuccess.Visible = false;
         }
 
+        // True once Cancel or Stop has been pressed during a Recover scan, which then ends with
+        // "Stopped" before any further frame goes out.
+        private bool recover_stopped()
+        {
+            if (!stop_nuclear && !stop_searching)
+                return false;
+            lblRecoverSuccess.Text = "Stopped";
+            lblRecoverSuccess.Visible = true;
+            Add2Status(lblRecoverSuccess.Text);
+            return true;
+        }
+
         private bool recover_versalent()
         {
             bool success=false;
@@ -1152,6 +1164,7 @@ namespace CDPM_CFG
                         for (k = 0; k < cboParity.Items.Count; k++)
                         {
                             delayms(10);
+                            if (recover_stopped()) return false;
 
                             if (this.pbRecover.Value < this.pbRecover.Maximum)
                             { 
@@ -1193,6 +1206,7 @@ namespace CDPM_CFG
                             {
                                 // delay for the startup
                                 delayms(3500);
+                                if (recover_stopped()) return false;
 
                                 // Change the address
                                 outstr = "a_";
@@ -1266,6 +1280,7 @@ namespace CDPM_CFG
                         for (k = 0; k < cboParity.Items.Count; k++)
                         {
                             delayms(10);
+                            if (recover_stopped()) return false;
 
                             if (this.pbRecover.Value < this.pbRecover.Maximum)
                             {
@@ -1326,7 +1341,8 @@ namespace CDPM_CFG
 
         private void btnRecover_Click(object sender, EventArgs e)
         {
-
+            stop_nuclear = false;
+            stop_searching = false;
             if (cboProtocol.SelectedIndex == 1)
             {
                 recover_versalent();

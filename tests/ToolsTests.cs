@@ -153,6 +153,34 @@ namespace CDPM_CFG.Tests
             }, "address=42");
         }
 
+        [Theory]
+        [InlineData(App.RTU, "button2", "listen_only=1", "1", "Success -- unit now at address 01")]
+        [InlineData(App.TEXT, "button6", "address=9", "9", "Success -- unit now uses NO addressing")]
+        public void StopAndCancelEndTheRecoverScan(int protocol, string button, string meter, string address, string success)
+        {
+            App.Run(app =>
+            {
+                app.Select("cboProtocol", protocol);
+                app.Login();
+                app.Menu("recoverAddressToolStripMenuItem");
+                Timer press = new Timer();
+                press.Interval = 1500;
+                press.Tick += (s, e) => { press.Stop(); app.Click(button); };
+                press.Start();
+                app.Click("btnRecover");
+                Assert.Equal("Stopped", app.Text("lblRecoverSuccess"));
+                Assert.InRange(app.Get<ProgressBar>("pbRecover").Value, 1, app.Get<ProgressBar>("pbRecover").Maximum - 1);
+                Assert.Equal(address, Meter.Get("address"));
+
+                // The next Recover starts fresh once the meter answers again (Cancel hid the panel, Stop left it open)
+                Meter.Reset("address=" + address);
+                if (!app.Get<GroupBox>("gbNuclear").Visible) app.Menu("recoverAddressToolStripMenuItem");
+                app.Click("btnRecover");
+                Assert.Equal(success, app.Text("lblRecoverSuccess"));
+                Assert.Empty(app.Dialogs);
+            }, meter);
+        }
+
         [Fact]
         public void RawTestButtonsReachTheMeter()
         {
