@@ -406,20 +406,19 @@ namespace CDPM_CFG
                                 labelsuccess.Text = "Success";
                                 success = true;
                             }
-                            else
+                            else if (temp[1] == (func_code | 0x80))
                             {
                                 labelsuccess.Text = "FAILED .. MODBUS error reported..";
                                 show_modbus_error(temp);
                             }
-                        }
-                        else if (temp[1] == (func_code | 0x80))
-                        {
-                            labelsuccess.Text = "FAILED ... MODBUS error";
-                            show_modbus_error(temp);
+                            else
+                            {
+                                labelsuccess.Text = "FAILED .. unknown reason";
+                            }
                         }
                         else
                         {
-                            labelsuccess.Text = "FAILED .. unknown reason";
+                            labelsuccess.Text = "FAILED .. returned address incorrect";
                         }
                     }
                     else
@@ -903,7 +902,7 @@ namespace CDPM_CFG
                     else
                     {
                         labelsuccess.Text = "Error .. no acknowledge";
-                        if (temp.Substring(0, 2) == "E_")
+                        if (temp.StartsWith("E_"))
                         {
                             Add2Status("Error - " + lookup_error(temp));
                         }
@@ -1077,7 +1076,7 @@ namespace CDPM_CFG
                         else
                         {
                             labelsuccess.Text = "FAILED .. no acknowledge";
-                            if (temp.Substring(0, 2) == "E_")
+                            if (temp.StartsWith("E_"))
                             {
                                 Add2Status("Error - " + lookup_error(temp));
                             }
@@ -1086,6 +1085,10 @@ namespace CDPM_CFG
                                 Add2Status(labelsuccess.Text);
                             }
                         }
+                    }
+                    else
+                    {
+                        labelsuccess.Text = "FAILED .. no response";
                     }
                 }
                 else
@@ -1243,7 +1246,7 @@ namespace CDPM_CFG
                         {
                             labelsuccess.Text = "Success";
                         }
-                        else if (temp.Substring(0, 2) == "E_")
+                        else if (temp.StartsWith("E_"))
                         {
                             // An "E_" reply is shown in the label as its looked-up text, not as a
                             // generic failure.
@@ -1255,6 +1258,10 @@ namespace CDPM_CFG
                             labelsuccess.Text = "FAILED .. no acknowledge";
                         }
                         labelsuccess.Visible = true;
+                    }
+                    else
+                    {
+                        labelsuccess.Text = "FAILED .. no response";
                     }
                 }
                 else
@@ -1430,7 +1437,7 @@ namespace CDPM_CFG
                     else
                     {
                         labelsuccess.Text = "FAILED .. no acknowledge";
-                        if (temp.Substring(0, 2) == "E_")
+                        if (temp.StartsWith("E_"))
                         {
                             Add2Status("Error - " + lookup_error(temp));
 

@@ -72,11 +72,8 @@ namespace CDPM_CFG
                         // ReadString is given the most chars expected for this reply; the ack is
                         // "A^" with an optional leading address byte.
                         ss = ReadString(8);
-                        if (binary_add)
+                        if (binary_add && ss.Length > 0)
                         {
-                            // Logging takes Substring on the reply before its length is checked,
-                            // so an empty reply throws here and ends in the catch rather than
-                            // reporting no response.
                             Add2Status("Recieved " + addressAsHex(ss.Substring(0, 1)) + hex2ASCII(ss.Substring(1),hex_style.SHOW_PRINTABLE));
                         }
                         else
@@ -108,9 +105,7 @@ namespace CDPM_CFG
                             else
                             {
                                 labelsuccess.Text = "FAILED .. no acknowledge";
-                                // A reply of exactly one char after the address byte is stripped
-                                // makes Substring(0, 2) throw, which ends in the catch.
-                                if (ss.Substring(0, 2) == "E_")
+                                if (ss.StartsWith("E_"))
                                 {
                                     Add2Status("Error - " + lookup_error(ss));
                                 }
@@ -245,7 +240,7 @@ namespace CDPM_CFG
                         else
                         {
                             labelsuccess.Text = "FAILED .. no acknowledge";
-                            if (ss.Substring(0, 2) =="E_")
+                            if (ss.StartsWith("E_"))
                             {
                                 Add2Status("Error - " + lookup_error(ss));
                             }
@@ -1138,9 +1133,7 @@ namespace CDPM_CFG
 
                     if (ss.Length > 2)
                     {
-                        // This checks the packet that was sent, not the reply in ss, so the
-                        // received CRC/LRC is not what decides this branch.
-                        if (validate_check_chars(sscmd)) // validate the sent packet
+                        if (validate_check_chars(ss)) // validate the reply
                         {
                             if (ss[0] == address)
                             {
@@ -1231,7 +1224,7 @@ namespace CDPM_CFG
             string sscmd = "";
             byte slave_address = 16;
             byte modbus_cmd = SERIAL_NO_ADR;
-            byte data_length = 4;
+            byte data_length = 5;
             byte address = 0;
             bool success = false;
             byte n = 0;
@@ -1240,7 +1233,7 @@ namespace CDPM_CFG
             {
                 Add2Status("------ Set CDPMB Serial No ------");
                 // The admin key leads the payload high byte first, then the 7 serial chars and a
-                // space, 10 bytes in the 4 registers counted by data_length.
+                // space, 10 bytes in the 5 registers counted by data_length.
                 sscmd += ((char)(ADMIN_KEY >> 8)).ToString();
                 sscmd += ((char)(ADMIN_KEY & 0xFF)).ToString();
 
@@ -1273,7 +1266,6 @@ namespace CDPM_CFG
                             if (sscmd.Length > 6 && sscmd[0] == address && sscmd[1] == slave_address)
                             {
                                 labelsuccess.Text = "Success";
-                                labelp3.Text = trackBarBrightness.Value.ToString();
                                 success = true;
                             }
                             else if (sscmd[1] == (ushort)(slave_address | 128))
@@ -1411,9 +1403,7 @@ namespace CDPM_CFG
                             }
                             if (retlist.Count > 3)
                             {
-                                // Appends to the label, so repeated reads add the value again each
-                                // time.
-                                labelp4.Text += retlist[3].ToString();
+                                labelp4.Text = "DAC: " + retlist[3].ToString();
                             }
                         }
                     }

@@ -390,7 +390,7 @@ namespace CDPM_CFG
                 //msec
                 delayms(10);
                 readstring = ReadString(10);
-                if (bMultiDrop)
+                if (bMultiDrop && readstring.Length > 0)
                 {
                     this.Add2Status("Received " + addressAsHex(readstring.Substring(0, 1) + hex2ASCII(readstring.Substring(1), hex_style.SHOW_PRINTABLE)));
                 }
@@ -874,7 +874,7 @@ namespace CDPM_CFG
                     {
                         this.Add2Status("Success");
                     }
-                    else if (readstring.Substring(0,2)== "E_")  //if starts with "E_" it is an error message
+                    else if (readstring.StartsWith("E_"))  //if starts with "E_" it is an error message
                     {
                         this.Add2Status("Error .. " + lookup_error(readstring));
                     }
@@ -1051,13 +1051,13 @@ namespace CDPM_CFG
             try
             {
                 Graphics graphicsObj;
-                this.CreateGraphics();
                 Pen p = new Pen(Color.Black, 2);
                 graphicsObj = e.Graphics;
                 graphicsObj.DrawLine(p, 1, 1, 1, (this.groupBoxAccess.Height - 2));  //y
                 graphicsObj.DrawLine(p, 1, 1, (this.groupBoxAccess.Width - 2), 1);   //top of x
                 graphicsObj.DrawLine(p, (this.groupBoxAccess.Width - 2), 1, (this.groupBoxAccess.Width - 2), (this.groupBoxAccess.Height - 2));
                 graphicsObj.DrawLine(p, 1, (this.groupBoxAccess.Height - 2), (this.groupBoxAccess.Width - 2), (this.groupBoxAccess.Height - 2));
+                p.Dispose();
             }
             catch (Exception err)
             {
@@ -1182,9 +1182,7 @@ namespace CDPM_CFG
                     else
                     {
                         this.Add2Status("ERROR .. invalid validation response");
-                        // If the reply after the address byte is shorter than 2 characters,
-                        // Substring throws and the catch reports a failure.
-                        if (readstring.Substring(0,2) == "E_")
+                        if (readstring.StartsWith("E_"))
                             this.Add2Status(lookup_error(readstring));
                     }
                 }
@@ -1326,10 +1324,7 @@ namespace CDPM_CFG
                     adr = get_address(tbAddress.Text);
                     if (adr == 0)
                     {
-                        // This path loads "redx.gif" by a relative path. The success path uses
-                        // Application.StartupPath, so the file this one finds depends on the
-                        // current directory.
-                        pbcheckmark.Load("redx.gif");
+                        pbcheckmark.Load(System.IO.Path.Combine(Application.StartupPath, "redx.gif"));
                         pbcheckmark.Visible = true;
                         lblSendSuccess.Visible = true;
                         lblSendSuccess.Text = "Failed .. invalid address";

@@ -60,11 +60,9 @@ namespace CDPM_CFG
                 {
                     if (bytes[i] >= 32 && bytes[i] <= 127)   //only use printable ASCII Hex character range
                         outstr += ((char)bytes[i]).ToString();
-                    // Trimming on every pass drops leading blanks and any trailing blank so far,
-                    // so padding spaces inside the register text never reach the result's edges.
-                    outstr = outstr.Trim();
                 }
-                return outstr;
+                // Padding blanks at the edges are dropped; blanks between words stay.
+                return outstr.Trim();
             }
             catch (System.Exception ex)
             {
@@ -207,6 +205,7 @@ namespace CDPM_CFG
             catch (System.Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show("Error executing command " + ex.Message);
+                button1.Enabled = true;  //enable connect attempt button again
             }
 
         }

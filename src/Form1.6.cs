@@ -771,6 +771,8 @@ namespace CDPM_CFG
                 p.Width = 4;
 
                 DrawBorder(gbSerial, g, p);
+                p.Dispose();
+                g.Dispose();
             }
             catch (Exception ex)
             {
@@ -787,8 +789,8 @@ namespace CDPM_CFG
             int i = 0;
             byte reg = 0x10;
             byte startreg = 5;
-            byte num_regs = 3;
-            // Each Modbus register is two bytes, so 3 registers give a byte count of 6.
+            byte num_regs = 2;
+            // Each Modbus register is two bytes, so the float's 2 registers give a byte count of 4.
             byte numbytes = (byte)(num_regs << 1);
             float bri = 1.9457f;
             byte[] b;
@@ -818,8 +820,8 @@ namespace CDPM_CFG
                 outstr += (char)(crc >> 8);
 
                 if (serialPort1.IsOpen == false) serialPort1.Open();
-                serialPort1.Write(outstr);
                 serialPort1.ReadExisting();
+                serialPort1.Write(outstr);
                 Add2Status("------ Set CDPM Scale ------");
                 Add2Status("Sent " + hex2ASCII(outstr, hex_style.SHOW_ALL_HEX));
                 resp = ReadString(COMM_ERROR_COUNT);
@@ -910,9 +912,14 @@ namespace CDPM_CFG
                                 b[3] = (byte)resp[6];
                                 get_bri = BitConverter.ToSingle(b, 0);
                                 Add2Status("Returned float is " + get_bri.ToString());
+                                brightness = (int)get_bri;
                                 if ((brightness >= 0) && (brightness < 8))
                                 {
                                     labelsuccess.Text = "Success";
+                                }
+                                else
+                                {
+                                    labelsuccess.Text = "FAILED .. value out of range";
                                 }
                             }
                             else
@@ -1170,7 +1177,7 @@ namespace CDPM_CFG
                             { 
                                 this.pbRecover.Value++;
                             }
-                            lblRecoverSuccess.Text = ((progressBarSearch.Value * 100) / progressBarSearch.Maximum).ToString() + " %";
+                            lblRecoverPercent.Text = ((pbRecover.Value * 100) / pbRecover.Maximum).ToString() + " %";
 
                             // Each combination reopens the port from closed, so the new baud rate
                             // and parity are in force for the probe.

@@ -43,6 +43,7 @@ namespace CDPM_CFG
                 graphic.DrawLine(pen, textBoxPrescale.Left + textBoxPrescale.Width, textBoxPrescale.Top + textBoxPrescale.Height / 2, buttonCalculate.Left, buttonCalculate.Top + buttonCalculate.Height / 2);
                 graphic.DrawLine(pen, textBoxPostscale.Left + textBoxPostscale.Width, textBoxPostscale.Top + textBoxPostscale.Height / 2, buttonCalculate.Left, buttonCalculate.Top + buttonCalculate.Height / 2);
                 graphic.DrawLine(pen, textBoxScale.Left + textBoxScale.Width, textBoxScale.Top + textBoxScale.Height / 2, buttonCalculate.Left, buttonCalculate.Top + buttonCalculate.Height / 2);
+                pen.Dispose();
             }
             catch (Exception excep)
             {
@@ -67,9 +68,6 @@ namespace CDPM_CFG
                 groupBoxAccess.Visible = true;
                 groupBoxAccess.BringToFront();
                 textBoxAccessPassword.Focus();
-                testingToolStripMenuItem.Visible = true;
-
-                setDefaultsToolStripMenuItem.Visible = true;
 
                 // The list is cleared first because this handler can run many times, and adding
                 // without clearing would repeat the entries.
@@ -116,7 +114,7 @@ namespace CDPM_CFG
             try
             {
                 // Any text other than the exact passcode drops access back to NORMAL, so a wrong
-                // entry also revokes an earlier administrator grant.
+                // entry also revokes an earlier administrator grant and hides its menus.
                 if (textBoxAccessPassword.Text == COMMAND_KEY)
                 {
                     access = access_type.ADMIN;
@@ -127,6 +125,8 @@ namespace CDPM_CFG
                     access = access_type.NORMAL;
                     accessNormalToolStripMenuItem.Text = "Access: Normal";
                 }
+                testingToolStripMenuItem.Visible = (access == access_type.ADMIN);
+                setDefaultsToolStripMenuItem.Visible = (access == access_type.ADMIN);
                 // The command list is rebuilt only after access is updated, so it always matches
                 // the new level.
                 load_commands(access);
@@ -162,6 +162,9 @@ namespace CDPM_CFG
                 pen.Width = 4;
                 DrawBorder(groupBoxCommand, graphic, pen);
                 DrawBorder(gbSerial, graphic, pen);
+                pen.Dispose();
+                pen2.Dispose();
+                graphic.Dispose();
             }
             catch (Exception excep)
             {
@@ -268,19 +271,22 @@ namespace CDPM_CFG
                         temp = temp.Substring(2); // strip off A_
                         // Example: "A_12.5^" becomes "12.5".
                         temp = temp.Substring(0, temp.Length - 1); // get rid of trailing ^
+                        labelsuccess.Text = "Success";
                     }
                     else
                     {
                         labelsuccess.Text = "Failed .. no acknowledge";
+                        temp = "";
                     }
                 }
                 else
                 {
                     labelsuccess.Text = "Failed .. no respone";
+                    temp = "";
                 }
                 labelsuccess.Visible = true;
                 Add2Status(labelsuccess.Text);
-                // When no acknowledge is seen, the raw reply text is still returned to the caller.
+                // Without an acknowledge no value is returned.
                 return temp;
             }
             catch (Exception excep)
@@ -490,8 +496,11 @@ namespace CDPM_CFG
                 {
                     if (show_label) Add2Status("--Populate Parameters--");
                     addr = get_address(tbAddress.Text);
-                    // This command does not check for address 0, so an address of 0 is sent as a 0
-                    // prefix byte.
+                    if (addr == 0)
+                    {
+                        bad_address();
+                        return false;
+                    }
                     if ((addr <= 247))
                     {
                         send_bytes += ((char)addr).ToString();
@@ -760,7 +769,6 @@ namespace CDPM_CFG
                 string send_bytes = "";
                 bool address_present = false;
                 byte addr = 0;
-                int i = 0;
                 if (CDPM_connected == true)
                 {
                     if (serialPort1.IsOpen == false)
@@ -817,7 +825,6 @@ namespace CDPM_CFG
                         // "CDPMV" is rejected.
                         if (response.IndexOf("CDPMV") > 0)
                         {
-                            cboParity.SelectedIndex = i;
                             // The text after the first space, less the trailing '^', is taken as
                             // the version.
                             response = response.Substring(response.IndexOf(" ") + 1);
@@ -980,6 +987,7 @@ namespace CDPM_CFG
                                 }
                                 dac_value = System.BitConverter.ToSingle(binData, 0);
                                 result = dac_value.ToString();
+                                labelsuccess.Text = "Success";
                             }
                             else if (retstr[1] == (READ_HOLD_REGS_Fn | 0x80))
                             {
@@ -1118,7 +1126,6 @@ namespace CDPM_CFG
         /// <returns></returns>
         private Modbus get_user_factors_modbus(bool show_label)
         {
-            string tempstr = "";
             string result = "";
             byte WRITE_HOLD_REGS_Fn = SCALE_PRE_POST_ADR;
             byte READ_HOLD_REGS_Fn = 4;
@@ -1202,8 +1209,6 @@ namespace CDPM_CFG
                 }
                 labelsuccess.Visible = true;
                 Add2Status(labelsuccess.Text);
-                // tempstr is never assigned, so this always clears the serial label.
-                labelSerialConnected.Text = tempstr;
                 return param;
             }
             catch (Exception excep)
@@ -1346,6 +1351,7 @@ namespace CDPM_CFG
                                 }
                                 dac_value = System.BitConverter.ToSingle(binData, 0);
                                 result = dac_value.ToString();
+                                labelsuccess.Text = "Success";
                             }
                             else if (retstr[1] == (READ_SingelMULT_FAC_Fn | 0x80))
                             {

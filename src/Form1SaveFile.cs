@@ -145,10 +145,10 @@ namespace CDPM_CFG
                 msg[23] = (byte)(crc2 & 0xFF);
                 msg[24] = (byte)(crc2 >> 8);
 
-                saveFileDialog1.ShowDialog();
-                // Cancelling the dialog leaves FileName empty, so nothing is written. A name from
-                // an earlier save stays in FileName, however.
-                if (saveFileDialog1.FileName != "")
+                bool save = (saveFileDialog1.ShowDialog() == DialogResult.OK);
+                // Only Save writes the file: a cancelled dialog writes nothing, even with a name
+                // from an earlier save still in FileName.
+                if (save && saveFileDialog1.FileName != "")
                 {
                     System.IO.FileStream fs = (System.IO.FileStream)saveFileDialog1.OpenFile();
                     write_to_stream(fs, "*********************************************************************************\n");
@@ -209,30 +209,37 @@ namespace CDPM_CFG
                     write_to_stream(fs, " *** CDPMB Modbus ASCII Scaling Command ***\n");
                     // ":" + ChrBin + ChrBin + ChrBin + chrBin + CR + LF
                     string fascii = ":";
-                    // Byte 20 is set back to nonvolatile. The loop emits bytes 0 to i+1, which
-                    // means the data plus the RTU CRC at 21-22, and no LRC is added.
+                    string fbin = "";
+                    byte lrc = 0;
+                    // Byte 20 is set back to nonvolatile. The line emits bytes 0-20, then their
+                    // LRC in place of the RTU CRC.
                     msg[i - 1] = 0x01;  //write to nonvolatile
-                    for (int k = 0; k < i + 2; k++)
+                    for (int k = 0; k < i; k++)
                     {
                         fascii += hexchars[msg[k] >> 4].ToString();
                         fascii += hexchars[msg[k] & 0x0F].ToString();
+                        fbin += ((char)msg[k]).ToString();
                     }
+                    lrc = getLRC(fbin);
+                    fascii += hexchars[lrc >> 4].ToString();
+                    fascii += hexchars[lrc & 0x0F].ToString();
                     write_to_stream(fs, " -- This command writes to nonvolatile memory\n");
                     write_to_stream(fs, fascii + "\n\n\n");
 
                     fascii = ":";
-                    // For the volatile line, byte 20 is 0 and the line emits bytes 0-20 plus the
-                    // volatile CRC at 23-24.
+                    fbin = "";
+                    // For the volatile line, byte 20 is 0 and the line emits bytes 0-20 plus
+                    // their LRC.
                     msg[i - 1] = 0x00;  //write to volatile
                     for (int k = 0; k < i; k++)
                     {
                         fascii += hexchars[msg[k] >> 4].ToString();
                         fascii += hexchars[msg[k] & 0x0F].ToString();
+                        fbin += ((char)msg[k]).ToString();
                     }
-                    fascii += hexchars[msg[23] >> 4].ToString();
-                    fascii += hexchars[msg[23] & 0x0F].ToString();
-                    fascii += hexchars[msg[24] >> 4].ToString();
-                    fascii += hexchars[msg[24] & 0x0F].ToString();
+                    lrc = getLRC(fbin);
+                    fascii += hexchars[lrc >> 4].ToString();
+                    fascii += hexchars[lrc & 0x0F].ToString();
 
                     write_to_stream(fs, " -- This command writes to volatile memory\n");
                     write_to_stream(fs, fascii + "\n\n");
@@ -357,6 +364,8 @@ namespace CDPM_CFG
                     if ((tbAddress.Text.Length > 0) && (int.TryParse(tbAddress.Text, out adr)))
                         tbAddress.Text = adr.ToString("X2");
                 }
+                // A rewrite that leaves the text as it was raises no TextChanged to clear it.
+                block_disconnect = false;
                 if (tbAddress.Text.Trim() == "")
                 {
                     lblAddress.Text = "No Address";

@@ -10,6 +10,7 @@ usage: meter.py PTY [--address N] [--input V] [--state FILE] [--reset FILE]
   --input    the applied input in the range's units, default 5
   --state    after every frame the settings are written here, one key=value a line
   --reset    when this file exists it is read (key=value lines over the defaults) and removed
+             (garble=N there spoils the CRC of the next N RTU replies, as a noisy line would)
 """
 import argparse, os, select, struct, sys, termios, tty
 
@@ -27,7 +28,7 @@ FIELDS = {
     "dac": (16, int), "brightness": (5, int), "annunciator": (0, int), "baud": (4, int),
     "parity": (0, int), "text": (b"    ", bytes), "text_mode": ("O", str), "text_secs": (0, int),
     "modbus_type": (0, int), "listen_only": (0, int), "bus_msgs": (0, int), "comm_errors": (0, int),
-    "server_msgs": (0, int), "overruns": (0, int),
+    "server_msgs": (0, int), "overruns": (0, int), "garble": (0, int),
 }
 
 
@@ -239,6 +240,8 @@ class Meter:
             return me + f[1:6]
         if fn == 16:
             data = f[7:]
+            if len(f) < 7 or f[6] != 2 * val or len(data) != f[6]:
+                return err(3)
             if reg not in (15, 17, 36) + ADMIN_REGS:
                 return err(2)
             if reg in ADMIN_REGS:
@@ -320,6 +323,9 @@ class Meter:
                 reply = self.modbus_frame(chunk[:-2])
                 if reply is not None:
                     crc = crc16(reply)
+                    if self.s["garble"]:  # this many replies have their CRC spoiled on the line
+                        self.s["garble"] -= 1
+                        crc ^= 0xFF00
                     out = reply + bytes([crc & 0xFF, crc >> 8])
         else:
             for frame in chunk.split(b"^")[:-1]:

@@ -15,14 +15,18 @@ namespace CDPM_CFG.Tests
         {
             App.Run(app =>
             {
+                app.Select("cboParity", 1);
                 app.Connect(protocol, "05");
                 app.Login();
                 Assert.Contains("01.05", app.Command(0));
+                Assert.Equal(1, app.Get<ComboBox>("cboParity").SelectedIndex);
                 Assert.Equal("CDPMV4-13-12", app.Command(1));
                 Assert.Equal("AB12345", app.Command(2));
                 if (protocol == App.TEXT)
                 {
+                    app.SetText("labelsuccess", "");
                     Assert.Equal("250.0", app.Command(5));
+                    Assert.Equal("Success", app.Label);
                     Assert.Equal("20", app.Command(21));
                 }
                 app.SetText("textBoxScale", "");
@@ -101,9 +105,9 @@ namespace CDPM_CFG.Tests
         }
 
         [Theory]
-        [InlineData(App.TEXT, "FAILED .. not a valid entry, 0-31 allowed", "FAILED .. Number of seconds must be 0-3600", "FAILED .. invalid format")]
-        [InlineData(App.RTU, "FAILED .. value out of range", "FAILED .. invalid value", "FAILED .. invalid character at 3")]
-        public void MistakesAreReportedInTheLabel(int protocol, string dac, string seconds, string message)
+        [InlineData(App.TEXT, "FAILED .. not a valid entry, 0-31 allowed", "FAILED .. Number of seconds must be 0-3600", "FAILED .. invalid format", "FAILED .. no response")]
+        [InlineData(App.RTU, "FAILED .. value out of range", "FAILED .. invalid value", "FAILED .. invalid character at 3", "FAILED .. short response")]
+        public void MistakesAreReportedInTheLabel(int protocol, string dac, string seconds, string message, string silent)
         {
             App.Run(app =>
             {
@@ -121,6 +125,14 @@ namespace CDPM_CFG.Tests
                 Assert.Equal("FAILED .. that is the current setting", app.Label);
                 Assert.Equal("16", Meter.Get("dac"));
                 Assert.Equal("20202020", Meter.Get("text"));
+
+                // a meter that has gone silent
+                Meter.Reset("address=9");
+                app.Send(14, "2.25");
+                Assert.Equal(silent, app.Label);
+                app.Send(17, "40");
+                app.Send(15, "-0.5");
+                Assert.Equal(silent, app.Label);
                 Assert.Empty(app.Dialogs);
             });
         }
@@ -144,6 +156,9 @@ namespace CDPM_CFG.Tests
                 app.Click("btnClearCounters");
                 Assert.Equal("1", counters.Items[0].SubItems[1].Text);
                 Assert.Equal("0", counters.Items[1].SubItems[1].Text);
+                Meter.Reset("garble=1");
+                app.Click("btnClearCounters");
+                Assert.Contains("FAILED ..crc/lrc error", app.Status);
 
                 app.Send(9, choice: 1);
                 Assert.Equal("1", Meter.Get("modbus_type"));

@@ -17,7 +17,7 @@ namespace CDPM_CFG.Tests
                 Assert.Equal("CONNECTED", app.Text("lblConnectionStatus"));
                 Assert.Equal("01.05", app.Text("labelVersion"));
                 Assert.Equal("CDPMV2-07-12", app.Text("labelModelConnected"));
-                Assert.Equal("AB12345", app.Text("labelSerialConnected"));
+                Assert.Equal("AB 1234", app.Text("labelSerialConnected"));
                 Assert.Equal(0.5, double.Parse(app.Text("textBoxScale")), 6);
                 Assert.Equal(-2000, double.Parse(app.Text("textBoxPrescale")), 3);
                 Assert.Equal(1.25, double.Parse(app.Text("textBoxPostscale")), 6);
@@ -25,7 +25,7 @@ namespace CDPM_CFG.Tests
                 Assert.Equal(7, app.Get<ComboBox>("comboBoxHWrange").SelectedIndex);
                 Assert.False(app.Get<ComboBox>("comboBoxHWrange").Enabled);
                 Assert.Empty(app.Dialogs);
-            }, "address=5", "range=7", "interface=2", "volts=12", "serial=AB12345", "scale=0.5", "preoffset=-2000",
+            }, "address=5", "range=7", "interface=2", "volts=12", "serial=AB 1234", "scale=0.5", "preoffset=-2000",
                "postoffset=1.25", "entries=0_1_-5_500");
         }
 
@@ -53,6 +53,21 @@ namespace CDPM_CFG.Tests
                 app.SetText("tbAddress", "02");
                 App.Pump(1000);
                 Assert.False(app.Get<PictureBox>("pictureBox1").Visible);
+            });
+        }
+
+        [Fact]
+        public void ConnectCanBeRetriedAfterAnError()
+        {
+            App.Run(app =>
+            {
+                app.Select("cboProtocol", App.TEXT);
+                app.Select("comboPort", -1);
+                app.Click("button1");
+                Assert.Contains(app.Dialogs, d => d.Contains("Error executing command"));
+                app.Select("comboPort", 0);
+                app.Click("button1");
+                Assert.True(app.Connected);
             });
         }
 

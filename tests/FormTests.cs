@@ -32,13 +32,19 @@ namespace CDPM_CFG.Tests
             {
                 app.Select("cboProtocol", App.TEXT);
                 Assert.Equal(12, app.Get<ComboBox>("comboCommand").Items.Count);
+                ToolStripMenuItem[] adminMenus = { app.Get<ToolStripMenuItem>("testingToolStripMenuItem"), app.Get<ToolStripMenuItem>("setDefaultsToolStripMenuItem") };
+                app.Menu("administratorToolStripMenuItem");
+                app.Click("buttonAccessCancel");
+                Assert.All(adminMenus, m => Assert.False(m.Available));
                 app.Login();
                 Assert.Equal("Access: Administrator", app.Get<ToolStripMenuItem>("accessNormalToolStripMenuItem").Text);
                 Assert.Equal(22, app.Get<ComboBox>("comboCommand").Items.Count);
                 Assert.False(app.Get<GroupBox>("groupBoxAccess").Visible);
+                Assert.All(adminMenus, m => Assert.True(m.Available));
                 app.Login("1234");
                 Assert.Equal("Access: Normal", app.Get<ToolStripMenuItem>("accessNormalToolStripMenuItem").Text);
                 Assert.Equal(12, app.Get<ComboBox>("comboCommand").Items.Count);
+                Assert.All(adminMenus, m => Assert.False(m.Available));
             });
         }
 
@@ -114,9 +120,9 @@ namespace CDPM_CFG.Tests
         }
 
         [Fact]
-        public void SaveScaleAsWritesTheThreeCommandsWithTheirCrc()
+        public void SaveScaleAsWritesTheThreeCommandsWithTheirChecksAndCancelWritesNothing()
         {
-            string file = Path.GetTempFileName();
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
             App.Run(app =>
             {
                 app.Select("cboProtocol", App.RTU);
@@ -125,20 +131,28 @@ namespace CDPM_CFG.Tests
                 app.SetText("textBoxPrescale", "-2000.000");
                 app.SetText("textBoxPostscale", "0.0000000");
                 app.Get<SaveFileDialog>("saveFileDialog1").FileName = file;
+                app.Accept = true;
+                app.Menu("saveScaleAsToolStripMenuItem");
+                app.Accept = false;
+                app.SetText("textBoxScale", "0.2500000");
                 app.Menu("saveScaleAsToolStripMenuItem");
             });
             string[] lines = File.ReadAllLines(file);
             File.Delete(file);
             Assert.Contains("\t\tC_0.5000000_-2000.000_0.0000000_VOL", lines);
             Assert.Contains(lines, l => l.StartsWith("\t 1 byte \t = 0x05"));
-            // the ASCII lines carry the RTU frame, nonvolatile then volatile, each with its CRC
+            // the RTU listing's nonvolatile CRC, low byte first
+            int[] crc = lines.Where(l => l.Contains("(CRC ")).Select(l => Convert.ToInt32(l.Substring(15, 2), 16)).ToArray();
+            Assert.Equal(Crc(new byte[] { 5, 0x10, 0, 0x24, 0, 7, 14, 0, 0, 0, 0x3F, 0, 0, 0xFA, 0xC4, 0, 0, 0, 0, 0, 1 }), crc[0] | (crc[1] << 8));
+            // the ASCII lines carry the frame, nonvolatile then volatile, each with its LRC
             string[] frames = lines.Where(l => l.StartsWith(":")).ToArray();
             Assert.Equal(2, frames.Length);
             foreach (string frame in frames)
             {
                 byte[] b = Enumerable.Range(0, (frame.Length - 1) / 2).Select(i => Convert.ToByte(frame.Substring(1 + 2 * i, 2), 16)).ToArray();
                 Assert.Equal(new byte[] { 5, 0x10, 0, 0x24, 0, 7, 14 }, b.Take(7));
-                Assert.Equal(Crc(b.Take(b.Length - 2)), b[b.Length - 2] | (b[b.Length - 1] << 8));
+                Assert.Equal(22, b.Length);
+                Assert.Equal(0, b.Sum(x => x) & 0xFF);
             }
             Assert.Equal(new byte[] { 1, 0 }, new[] { frames[0].Substring(39, 4), frames[1].Substring(39, 4) }.Select(h => Convert.ToByte(h, 16)));
         }

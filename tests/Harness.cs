@@ -59,6 +59,10 @@ namespace CDPM_CFG.Tests
         public const int TEXT = 1, RTU = 2, ASCII = 3;
         public Form1 Form;
         public List<string> Dialogs = new List<string>();
+        /// <summary>
+        /// While set, the watchdog presses a modal form's accept button (Save) instead of closing it.
+        /// </summary>
+        public bool Accept;
         System.Windows.Forms.Timer watchdog;
 
         /// <summary>
@@ -133,7 +137,10 @@ namespace CDPM_CFG.Tests
                     // Mono's message box draws its text itself: it is read from the form's fields
                     Dialogs.Add(f.Text + ": " + string.Join(" ", f.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
                         .Where(x => x.FieldType == typeof(string)).Select(x => x.GetValue(f))));
-                    f.Close();
+                    if (Accept && f.AcceptButton != null)
+                        f.AcceptButton.PerformClick();
+                    else
+                        f.Close();
                 }
             };
             watchdog.Start();
