@@ -1059,7 +1059,7 @@ namespace CDPM_CFG
                     // Both branches log in hex form.
                     Add2Status("Sent " + addressAsHex(result));
                 }
-                temp = ReadString(FACTORY_SCALE);
+                temp = ReadString(70);
                 if (address_present)
                 {
                     Add2Status("Received " + addressAsHex(temp));

@@ -344,8 +344,7 @@ namespace CDPM_CFG
 
                 delayms(20);
 
-                // MODEL_NO_ADR is passed only as the read length here.
-                recstr = ReadString(MODEL_NO_ADR); //use model length as temporary holder
+                recstr = ReadString(56);
 
                 // Replies of 8 characters or fewer are ignored without a failure message, and the
                 // connected flag keeps its reset value of false.

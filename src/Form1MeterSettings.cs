@@ -142,7 +142,7 @@ namespace CDPM_CFG
                 btnUnListen.Visible = false;
 
                 textBoxParam1.Visible = p1_en;
-                textBoxParam1.MaxLength = COMM_ERROR_COUNT;
+                textBoxParam1.MaxLength = 12;
                 textBoxParam1.ReadOnly = false;
                 textBoxParam1.Width = 102;
                 textBoxParam2.Width = 102;
@@ -151,12 +151,12 @@ namespace CDPM_CFG
                 textBoxParam1.Top = 86;
 
                 textBoxParam2.Visible = p2_en;
-                textBoxParam2.MaxLength = COMM_ERROR_COUNT;
+                textBoxParam2.MaxLength = 12;
                 textBoxParam2.Left = 177;
                 textBoxParam2.Top = 131;
 
                 textBoxParam3.Visible = p3_en;
-                textBoxParam3.MaxLength = COMM_ERROR_COUNT;
+                textBoxParam3.MaxLength = 12;
 
                 labelp1.Visible = p4_en;
                 labelp2.Visible = p5_en;
@@ -865,7 +865,7 @@ namespace CDPM_CFG
                 {
                     Add2Status("Sent " + send_data);
                 }
-                temp = ReadString(MODEL_NO_ADR);
+                temp = ReadString(56);
                 if (send_addr)
                 {
                     Add2Status("Received " + addressAsHex(temp));
@@ -1403,7 +1403,7 @@ namespace CDPM_CFG
                 {
                     Add2Status("Sent " + hex2ASCII(send_data, hex_style.SHOW_PRINTABLE));
                 }
-                temp = ReadString(COMM_ERROR_COUNT);
+                temp = ReadString(12);
                 if (send_addr)
                 {
                     Add2Status("Recieved " + addressAsHex(temp));

@@ -98,7 +98,7 @@ namespace CDPM_CFG
         /// </summary>
         private void saveScaleAsToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
-            byte[] msg = new Byte[MODEL_NO_ADR];
+            byte[] msg = new Byte[56];
 
             int i = 0;
             Byte[] bytestring = new Byte[4];
@@ -114,7 +114,7 @@ namespace CDPM_CFG
                 msg[i++] = (byte)SCALE_PRE_POST_ADR;
                 msg[i++] = (byte)0;
                 msg[i++] = (byte)7;  //num float registers
-                msg[i++] = (byte)SERVER_MSG_COUNT;
+                msg[i++] = (byte)14;  //num bytes
 
                 // BitConverter returns the float bytes in the machine's order, which is
                 // little-endian on x86 Windows. They are copied as returned, and the same order
@@ -174,22 +174,20 @@ namespace CDPM_CFG
                     write_to_stream(fs, "\t 2 bytes\t = 0x00  0x07   (Number Registers)\n");
                     write_to_stream(fs, "\t 1 byte \t = 0x0E         (Number Bytes)\n");
 
-                    // The byte lines below index msg directly. The named constants used as indexes
-                    // must keep the positions 11, 12, 14 and 18 in the layout above.
                     write_to_stream(fs, "\t 1 byte \t = 0x" + msg[07].ToString("X2") + "\t\t(left-most Scale byte)\n");
                     write_to_stream(fs, "\t 1 byte \t = 0x" + msg[08].ToString("X2") + "\t\t(next byte above)\n");
                     write_to_stream(fs, "\t 1 byte \t = 0x" + msg[09].ToString("X2") + "\t\t(next byte above)\n");
                     write_to_stream(fs, "\t 1 byte \t = 0x" + msg[10].ToString("X2") + "\t\t(right-most Scale byte)\n");
 
-                    write_to_stream(fs, "\t 1 byte \t = 0x" + msg[BUS_MSG_COUNT].ToString("X2") + "\t\t(left-most PreOfst byte)\n");
-                    write_to_stream(fs, "\t 1 byte \t = 0x" + msg[COMM_ERROR_COUNT].ToString("X2") + "\t\t(hext byte above)\n");
+                    write_to_stream(fs, "\t 1 byte \t = 0x" + msg[11].ToString("X2") + "\t\t(left-most PreOfst byte)\n");
+                    write_to_stream(fs, "\t 1 byte \t = 0x" + msg[12].ToString("X2") + "\t\t(hext byte above)\n");
                     write_to_stream(fs, "\t 1 byte \t = 0x" + msg[13].ToString("X2") + "\t\t(next byte above\n");
-                    write_to_stream(fs, "\t 1 byte \t = 0x" + msg[SERVER_MSG_COUNT].ToString("X2") + "\t\t(right-most PreOfst byte)\n");
+                    write_to_stream(fs, "\t 1 byte \t = 0x" + msg[14].ToString("X2") + "\t\t(right-most PreOfst byte)\n");
 
                     write_to_stream(fs, "\t 1 byte \t = 0x" + msg[15].ToString("X2") + "\t\t(left-most PostOfst byte)\n");
                     write_to_stream(fs, "\t 1 byte \t = 0x" + msg[16].ToString("X2") + "\t\t(next byte above)\n");
                     write_to_stream(fs, "\t 1 byte \t = 0x" + msg[17].ToString("X2") + "\t\t(next byte above)\n");
-                    write_to_stream(fs, "\t 1 byte \t = 0x" + msg[COMM_OVERRUN_COUNT].ToString("X2") + "\t\t(right-most PostOfst byte)\n\n");
+                    write_to_stream(fs, "\t 1 byte \t = 0x" + msg[18].ToString("X2") + "\t\t(right-most PostOfst byte)\n\n");
 
                     write_to_stream(fs, "\t  ** to write to NONvolatile memory append these 4 bytes **\n");
                     // These lines concatenate an int, which prints as "0" and "1", not as two hex

@@ -849,7 +849,7 @@ namespace CDPM_CFG
                 //currently ~outlined to be between 105 and 114mS for time to get all 4 user entry fields back
                 delayms(120);
 
-                readstring = ReadString(HW_RANGE_ADR);
+                readstring = ReadString(74);
                 if (bMultiDrop)
                 {
                     this.Add2Status("Received " + addressAsHex(readstring));

@@ -152,7 +152,7 @@ namespace CDPM_CFG
             int i = 0;
             int repeat = 0;
             int brt = -1;
-            string[] addr_list = new string[MODEL_NO_ADR];
+            string[] addr_list = new string[56];
             int addr_list_index = 0;
 
             try
@@ -824,7 +824,7 @@ namespace CDPM_CFG
                 serialPort1.Write(outstr);
                 Add2Status("------ Set CDPM Scale ------");
                 Add2Status("Sent " + hex2ASCII(outstr, hex_style.SHOW_ALL_HEX));
-                resp = ReadString(COMM_ERROR_COUNT);
+                resp = ReadString(12);
                 if (resp.Length > 2)
                 {
                     Add2Status("Received " + hex2ASCII(resp, hex_style.SHOW_ALL_HEX));

@@ -61,7 +61,7 @@ namespace CDPM_CFG
                 {
                     if (validate_check_chars(recstr))
                     {
-                        if (recstr.Length > COMM_ERROR_COUNT)
+                        if (recstr.Length > 12)
                         {
                             if (recstr.IndexOf("CDPMB") >= 0)
                             {
