@@ -290,7 +290,7 @@ namespace CDPM_CFG
             this.groupBoxConfig.Size = new System.Drawing.Size(400, 330);
             this.groupBoxConfig.Text = "Meter Scaling";
             this.groupBoxConfig.Enabled = false;
-            this.groupBoxConfig.Paint += new System.Windows.Forms.PaintEventHandler(this.groupBox1_Paint);
+            this.groupBoxConfig.Paint += new System.Windows.Forms.PaintEventHandler(this.groupBoxConfig_Paint);
             // comboBoxHWrange
             this.comboBoxHWrange.Name = "comboBoxHWrange";
             this.comboBoxHWrange.Location = new System.Drawing.Point(90, 22);

@@ -13,7 +13,7 @@ namespace CDPM_CFG
         /// applied-value box to its display box, and lines from the three factor boxes to the
         /// Calculate button.
         /// </summary>
-        private void groupBox1_Paint(object sender, PaintEventArgs e)
+        private void groupBoxConfig_Paint(object sender, PaintEventArgs e)
         {
             try
             {
@@ -667,7 +667,7 @@ namespace CDPM_CFG
             int index = 0;
             string result = "";
             string s = "";
-            byte WRITE_HOLD_REGS_Fn = 4;
+            byte READ_HOLD_REGS_Fn = 4;
             byte VERSION_ADR = FIRMWARE_VERS_ADR;
             byte NO_OF_READ_REGS_Lo = 6;
             byte addr = 0;
@@ -693,7 +693,7 @@ namespace CDPM_CFG
                         {
                             if (s[0] == addr)
                             {
-                                if (s[1] == WRITE_HOLD_REGS_Fn)
+                                if (s[1] == READ_HOLD_REGS_Fn)
                                 {
                                     // Byte 2 is the data byte count, and it must be over 10 for
                                     // the version text to be complete.
@@ -715,7 +715,7 @@ namespace CDPM_CFG
                                         labelsuccess.Text = "Wrong number bytes returned ";
                                     }
                                 }
-                                else if (s[1] == (WRITE_HOLD_REGS_Fn + 0x80))
+                                else if (s[1] == (READ_HOLD_REGS_Fn + 0x80))
                                 {
                                     labelsuccess.Text = "MODBUS Error ";
                                     show_modbus_error(s);
@@ -947,7 +947,7 @@ namespace CDPM_CFG
         }
 
         /// <summary>
-        /// Modbus version
+        /// Modbus factory zero
         /// </summary>
         /// <returns></returns>
         private string get_factory_zero_modbus()
@@ -959,7 +959,7 @@ namespace CDPM_CFG
             int index = 0;
             byte addr = 0;
             byte NO_OF_READ_REGS_Lo = 2;
-            float dac_value = 0;
+            float zero_value = 0;
             byte[] binData = new byte[4];
             try
             {
@@ -985,8 +985,8 @@ namespace CDPM_CFG
                                     // as sent.
                                     binData[index] = (byte)retstr[index + 3];
                                 }
-                                dac_value = System.BitConverter.ToSingle(binData, 0);
-                                result = dac_value.ToString();
+                                zero_value = System.BitConverter.ToSingle(binData, 0);
+                                result = zero_value.ToString();
                                 labelsuccess.Text = "Success";
                             }
                             else if (retstr[1] == (READ_HOLD_REGS_Fn | 0x80))
@@ -1030,7 +1030,7 @@ namespace CDPM_CFG
             string temp = "";
             bool address_present = false;
             byte addr = 0;
-            string dac_value = "?";
+            string zero_value = "?";
             try
             {
                 addr = get_address(tbAddress.Text);
@@ -1092,7 +1092,7 @@ namespace CDPM_CFG
                         if (temp.Length > 0)
                         {
                             labelsuccess.Text = "Success";
-                            dac_value = temp;
+                            zero_value = temp;
                         }
                         else
                         {
@@ -1110,7 +1110,7 @@ namespace CDPM_CFG
                 }
                 labelsuccess.Visible = true;
                 Add2Status(labelsuccess.Text);
-                return dac_value;
+                return zero_value;
             }
             catch (Exception excep)
             {
@@ -1120,7 +1120,7 @@ namespace CDPM_CFG
         }
 
         /// <summary>
-        /// Modbus version
+        /// Modbus scale factors
         /// </summary>
         /// <param name="show_label"></param>
         /// <returns></returns>
@@ -1316,12 +1316,12 @@ namespace CDPM_CFG
         {
             string result = "";
             string retstr = "";
-            byte READ_SingelMULT_FAC_Fn = 4;
+            byte READ_HOLD_REGS_Fn = 4;
             byte CDPMB_FACTORY_SCALE = FACTORY_SCALE;
             int index = 0;
             byte addr = 0;
             byte NO_OF_READ_REGS_Lo = 2;
-            float dac_value = 0;
+            float scale_value = 0;
             byte[] binData = new byte[4];
             try
             {
@@ -1342,18 +1342,18 @@ namespace CDPM_CFG
                     {
                         if (retstr.Length > 4)
                         {
-                            if (retstr[1] == READ_SingelMULT_FAC_Fn)
+                            if (retstr[1] == READ_HOLD_REGS_Fn)
                             {
                                 index = 0;
                                 for (; index < 4; index++)
                                 {
                                     binData[index] = (byte)retstr[index + 3];
                                 }
-                                dac_value = System.BitConverter.ToSingle(binData, 0);
-                                result = dac_value.ToString();
+                                scale_value = System.BitConverter.ToSingle(binData, 0);
+                                result = scale_value.ToString();
                                 labelsuccess.Text = "Success";
                             }
-                            else if (retstr[1] == (READ_SingelMULT_FAC_Fn | 0x80))
+                            else if (retstr[1] == (READ_HOLD_REGS_Fn | 0x80))
                             {
                                 labelsuccess.Text = "ERROR .. Modbus reported ";
                                 show_modbus_error(retstr);

@@ -304,7 +304,7 @@ namespace CDPM_CFG
             string recstr = "";
             string sadrhex = "";
             byte badr = 0, bcdpm = 0;
-            bool bar255 = false;
+            bool address_present = false;
 
             try
             {
@@ -320,10 +320,10 @@ namespace CDPM_CFG
                     else
                     {
                         cmd += ((char)badr).ToString();  //set appropireate cdpm address
-                        // bar255 means the command and the reply both begin with one raw address
-                        // byte. Logging shows that byte as hex, and the later string handling
-                        // strips it.
-                        bar255 = true;
+                        // address_present means the command and the reply both begin with one
+                        // raw address byte. Logging shows that byte as hex, and the later string
+                        // handling strips it.
+                        address_present = true;
                     }
                 }
                 cmd += "Vc^";
@@ -337,7 +337,7 @@ namespace CDPM_CFG
 
                 serialPort1.Write(cmd);
 
-                if (bar255)
+                if (address_present)
                     Add2Status("Sent " + addressAsHex(cmd));
                 else
                     Add2Status("Sent " + cmd);
@@ -350,7 +350,7 @@ namespace CDPM_CFG
                 // connected flag keeps its reset value of false.
                 if (recstr.Length > 8)
                 {
-                    if (bar255)
+                    if (address_present)
                     {
                         // The last three characters are two check bytes and a terminator. They are
                         // logged as hex, hex and raw so that binary check bytes stay readable.
@@ -379,7 +379,7 @@ namespace CDPM_CFG
                     // count. With an address byte it sits at position 1 or later.
                     if (recstr.IndexOf("CDPMV") > 0 && validate_checksum(recstr))
                     {
-                        if (bar255)
+                        if (address_present)
                             recstr = recstr.Substring(1);
                         else
                         {

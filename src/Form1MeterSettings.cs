@@ -191,7 +191,7 @@ namespace CDPM_CFG
         {
             string send_data = "";
             string resp_data = "";
-            string dummy = "";
+            string ascii_data = "";
             byte lrc = 0;
             ushort crc = 0;
             byte local_addr = 0; // the local address is the destination
@@ -235,7 +235,7 @@ namespace CDPM_CFG
                 {
                     lrc = getLRC(send_data);
                     send_data += ((char)lrc).ToString();
-                    dummy = modbus_cmd2ASCII(send_data);
+                    ascii_data = modbus_cmd2ASCII(send_data);
                 }
 
                 if (!serialPort1.IsOpen)
@@ -264,12 +264,12 @@ namespace CDPM_CFG
                 }
                 else
                 {
-                    serialPort1.Write(dummy);
-                    Add2Status("Sent " + dummy);
+                    serialPort1.Write(ascii_data);
+                    Add2Status("Sent " + ascii_data);
 
-                    dummy = ReadStringModbusASCII();
-                    resp_data = modbus_ASCII2cmd(dummy);
-                    Add2Status("Received " + dummy);
+                    ascii_data = ReadStringModbusASCII();
+                    resp_data = modbus_ASCII2cmd(ascii_data);
+                    Add2Status("Received " + ascii_data);
                 }
                 return resp_data;
             }
@@ -559,8 +559,8 @@ namespace CDPM_CFG
             string send_data = "";
             string temp = "";
             byte func_code = 0x06; // single write
-            byte num_regs = 4; // high byte text style - 0 normal, 1 reverse
-                               // low 12 bits - number of seconds to save config (0 don't save config)
+            byte reg = 4; // high byte text style - 0 normal, 1 reverse
+                          // low 12 bits - number of seconds to save config (0 don't save config)
 
             ushort write_val = 0;
             int ivalue = -1;
@@ -585,7 +585,7 @@ namespace CDPM_CFG
                         send_data += ((char)(write_val >> 8)).ToString();
                         send_data += ((char)(write_val & 0xFF)).ToString();
 
-                        temp = F6_cmd(local_addr, num_regs, send_data, 0); // no eep_delay - eep written by config write
+                        temp = F6_cmd(local_addr, reg, send_data, 0); // no eep_delay - eep written by config write
                         if (temp.Length > 2)
                         {
                             Add2Status("Received " + hex2ASCII(temp, hex_style.SHOW_ALL_HEX));
@@ -765,7 +765,7 @@ namespace CDPM_CFG
             string temp = "";
             byte local_addr=0;
             byte reg=0;
-            byte byte_cnt = 6;
+            byte func_code = 6;
 
             try
             {
@@ -785,7 +785,7 @@ namespace CDPM_CFG
                 {
                     if (validate_check_chars(temp))
                     {
-                        if ((temp[0] == local_addr) && (temp[1] == byte_cnt))
+                        if ((temp[0] == local_addr) && (temp[1] == func_code))
                         {
                             labelsuccess.Text = "Success";
                             // set the values in the box
@@ -794,7 +794,7 @@ namespace CDPM_CFG
                             // requires disconnect and reconnect
                             set_connected(false);
                         }
-                        else if (temp[1] == (byte_cnt | 0x80))
+                        else if (temp[1] == (func_code | 0x80))
                         {
                             labelsuccess.Text = "FAILED ... MODBUS error";
                             show_modbus_error(temp);

@@ -59,15 +59,15 @@ namespace CDPM_CFG
         }
 
         /// <summary>
-        /// Writes the brightness with function 6 (write single register). eFunction is passed as
-        /// the register number. The register value is two bytes, a high byte of 0 and then the
+        /// Writes the brightness with function 6 (write single register). reg is the
+        /// register number. The register value is two bytes, a high byte of 0 and then the
         /// brightness as the low byte, so only 0 to 255 is carried as intended.
         /// </summary>
         private void set_brightness_modbus(int bright)
         {
             string readstring = "";
             byte adr = 0;
-            byte eFunction = 3;
+            byte reg = 3;
             byte func = 6;
 
             try
@@ -82,7 +82,7 @@ namespace CDPM_CFG
                 string payload = "";
                 payload += '\0';
                 payload += ((char)bright).ToString();
-                readstring = F6_cmd(adr, eFunction, payload, 10);
+                readstring = F6_cmd(adr, reg, payload, 10);
                 // Replies of 2 chars or fewer are treated as no response, so validate_check_chars
                 // and the index checks below always see at least 3 chars.
                 if (readstring.Length > 2)
@@ -135,7 +135,7 @@ namespace CDPM_CFG
         {
             string readstring = "";
             byte adr = 0;
-            byte eFunction = 5;  //0x05 is function to set new modbus protocol mode
+            byte reg = 5;  //register 5 sets the new modbus protocol mode
             byte func = 6;
 
             try
@@ -152,7 +152,7 @@ namespace CDPM_CFG
                 payload += '\0';
                 //second byte is 0 for modbus rtu and a 1 for modbus ascii
                 payload += ((char)prot).ToString();
-                readstring = F6_cmd(adr, eFunction, payload, 10);
+                readstring = F6_cmd(adr, reg, payload, 10);
                 if (readstring.Length > 2)
                 {
                     if ((validate_check_chars(readstring)))

@@ -276,18 +276,18 @@ namespace CDPM_CFG
         }
 
         /// <summary>
-        /// Always pads or cuts to 6 chars; the len argument is not used. Example: "12.5" becomes "
+        /// Pads with leading spaces or cuts to len chars. Example, with len 6: "12.5" becomes "
         /// 12.5" and "1234567" becomes "123456".
         /// </summary>
         private string left_pad(string s, int len)
         {
             try
             {
-                if (s.Length > 6)
+                if (s.Length > len)
                 {
-                    s = s.Substring(0, 6);
+                    s = s.Substring(0, len);
                 }
-                while (s.Length < 6)
+                while (s.Length < len)
                 {
                     s = ' ' + s;
                 }
@@ -304,56 +304,56 @@ namespace CDPM_CFG
 
             int i = 0;
             string sscmd = "";
-            byte slave_address = 16;
-            byte modbus_cmd = 17;
-            byte data_length = 13;
-            string sscmd2 = "";
-            string str6 = "";
+            byte func_code = 16;
+            byte adr = 17;
+            byte num_regs = 13;
+            string field = "";
+            string payload = "";
             byte address = 0;
-            bool sucess = false;
-            int t = 0;
+            bool success = false;
+            int eep_delay = 0;
 
             try
             {
                 // Four 6-char fields are packed back to back (24 chars), then a separator byte and
                 // a flag byte, 26 bytes for the 13 registers below.
-                sscmd2 = left_pad(textBoxLowApplied.Text, 6);
-                for (i = 0; i < sscmd2.Length; i++)
+                field = left_pad(textBoxLowApplied.Text, 6);
+                for (i = 0; i < field.Length; i++)
                 {
-                    str6 = str6 + sscmd2[i];
+                    payload = payload + field[i];
                 }
 
-                sscmd2 = left_pad(textBoxHighApplied.Text, 6);
-                for (i = 0; i < sscmd2.Length; i++)
+                field = left_pad(textBoxHighApplied.Text, 6);
+                for (i = 0; i < field.Length; i++)
                 {
-                    str6 = str6 + sscmd2[i];
+                    payload = payload + field[i];
                 }
 
-                sscmd2 = left_pad(textBoxDisplayLow.Text, 6);
-                for (i = 0; i < sscmd2.Length; i++)
+                field = left_pad(textBoxDisplayLow.Text, 6);
+                for (i = 0; i < field.Length; i++)
                 {
-                    str6 = str6 + sscmd2[i];
+                    payload = payload + field[i];
                 }
 
-                sscmd2 = left_pad(textBoxDisplayHigh.Text, 6);
-                for (i = 0; i < sscmd2.Length; i++)
+                field = left_pad(textBoxDisplayHigh.Text, 6);
+                for (i = 0; i < field.Length; i++)
                 {
-                    str6 = str6 + sscmd2[i];
+                    payload = payload + field[i];
                 }
 
-                str6 = str6 + '\0';
+                payload = payload + '\0';
                 
                 // The flag byte picks non-volatile save (1) or RAM only (0); the larger wait
                 // passed to F16_cmd allows for the slower flash write.
                 if (checkBoxNV.Checked)
                 {
-                    str6 = str6 + '\x01';
-                    t = 130;
+                    payload = payload + '\x01';
+                    eep_delay = 130;
                 }
                 else
                 {
-                    str6 = str6 + '\0';
-                    t = 10;
+                    payload = payload + '\0';
+                    eep_delay = 10;
                     //flash bool defaults to false - entries will
                     //be saved to RAM only
                 }
@@ -368,7 +368,7 @@ namespace CDPM_CFG
                     return false;
                 }
                 // get response from CDPM
-                sscmd = F16_cmd(modbus_cmd, data_length, str6, t);
+                sscmd = F16_cmd(adr, num_regs, payload, eep_delay);
 
                 if (sscmd.Length > 4)
                 {
@@ -377,12 +377,12 @@ namespace CDPM_CFG
                             // A write-multiple reply echoes the function code; the address is only
                             // checked on the success path, so an exception reply from any address
                             // is shown as a Modbus error.
-                            if (sscmd[0] == address && sscmd[1] == slave_address)
+                            if (sscmd[0] == address && sscmd[1] == func_code)
                             {
                                 labelsuccess.Text = "Success";
-                                sucess = true;
+                                success = true;
                             }
-                            else if (sscmd[1] == (ushort)(slave_address | 128))
+                            else if (sscmd[1] == (ushort)(func_code | 128))
                             {
                                 labelsuccess.Text = "FAILED ... MODBUS error";
                                 show_modbus_error(sscmd);
@@ -404,12 +404,12 @@ namespace CDPM_CFG
 
                 labelsuccess.Visible = true;
                 Add2Status(labelsuccess.Text);
-                return sucess;
+                return success;
             }
             catch (Exception ex)
             {
                 Add2Status("Save User Entries failed " + ex.Message);
-                return sucess;
+                return success;
             }
         }
 
@@ -418,9 +418,9 @@ namespace CDPM_CFG
 
             int index = 0;
             string sscmd = "";
-            byte slave_address = 16;
-            byte modbus_cmd = 15;
-            byte data_length = 2;
+            byte func_code = 16;
+            byte adr = 15;
+            byte num_regs = 2;
             byte address = 0;
             byte bchar = 0;
             string hs = "";
@@ -487,7 +487,7 @@ namespace CDPM_CFG
 
                         // Four folded chars fill the 2 registers written here; the last argument
                         // is the reply wait passed to F16_cmd.
-                        sscmd = F16_cmd(modbus_cmd, data_length, hs, 15);
+                        sscmd = F16_cmd(adr, num_regs, hs, 15);
 
                         if (sscmd.Length > 2)
                         {
@@ -497,11 +497,11 @@ namespace CDPM_CFG
                                 // from the last command.
                                 if (sscmd[0] == address)
                                 {
-                                    if (sscmd[1] == slave_address)
+                                    if (sscmd[1] == func_code)
                                     {
                                         labelsuccess.Text = "Success";
                                     }
-                                    else if (sscmd[1] == (ushort)(slave_address | 128))
+                                    else if (sscmd[1] == (ushort)(func_code | 128))
                                     {
                                         labelsuccess.Text = "FAILED ... MODBUS error";
                                         show_modbus_error(sscmd);
@@ -544,9 +544,9 @@ namespace CDPM_CFG
 
             int index = 0;
             string sscmd = "";
-            byte slave_address = 16;
-            byte modbus_cmd = 15;
-            byte data_length = 2;
+            byte func_code = 16;
+            byte adr = 15;
+            byte num_regs = 2;
             byte address = 0;
             byte bchar = 0;
             string hs = "";
@@ -604,7 +604,7 @@ namespace CDPM_CFG
                             }
                         }
 
-                        sscmd = F16_cmd(modbus_cmd, data_length, hs, 5);
+                        sscmd = F16_cmd(adr, num_regs, hs, 5);
 
                         if (sscmd.Length > 2)
                         {
@@ -612,11 +612,11 @@ namespace CDPM_CFG
                             {
                                 if (sscmd[0] == address)
                                 {
-                                    if (sscmd[1] == slave_address)
+                                    if (sscmd[1] == func_code)
                                     {
                                         labelsuccess.Text = "Success";
                                     }
-                                    else if (sscmd[1] == (ushort)(slave_address | 128))
+                                    else if (sscmd[1] == (ushort)(func_code | 128))
                                     {
                                         labelsuccess.Text = "FAILED ... MODBUS error";
                                         show_modbus_error(sscmd);
@@ -836,7 +836,7 @@ namespace CDPM_CFG
                         }
                         break;
 
-                    case 4: // get message
+                    case 4: // show message
                         if (cboProtocol.SelectedIndex == (int)protocol.PRINOVAN)
                         {
                             show_text_msg_prinovan();
@@ -1049,7 +1049,7 @@ namespace CDPM_CFG
             string sscmd = "";
             string sstr = "";
             string retval = "";
-            byte slave_address = 8;
+            byte func_code = 8;
             ushort crc = 0;
             byte address = 0;
             byte lrc = 0;
@@ -1073,7 +1073,7 @@ namespace CDPM_CFG
                 }
 
                 sscmd += ((char)(address)).ToString();
-                sscmd += ((char)(slave_address)).ToString();
+                sscmd += ((char)(func_code)).ToString();
                 // Sub-function and data go out high byte first, as Modbus requires; only the CRC
                 // below is appended low byte first.
                 sscmd += ((char)(sub_function >> 8)).ToString();
@@ -1137,7 +1137,7 @@ namespace CDPM_CFG
                         {
                             if (ss[0] == address)
                             {
-                                if (ss[1] == slave_address)
+                                if (ss[1] == func_code)
                                 {
                                     // The reply is read at fixed offsets 4 and 5 as a big-endian
                                     // 16-bit value, so the reply must echo the sub-function in
@@ -1166,7 +1166,7 @@ namespace CDPM_CFG
                                         labelsuccess.Text = "Success";
                                     }
                                 }
-                                else if (ss[1] == (byte)(slave_address | 128))
+                                else if (ss[1] == (byte)(func_code | 128))
                                 {
                                     labelsuccess.Text = "FAILED .. Modbus Error";
                                     show_modbus_error(ss);
@@ -1222,9 +1222,9 @@ namespace CDPM_CFG
             //*********  Send command***************
 
             string sscmd = "";
-            byte slave_address = 16;
-            byte modbus_cmd = SERIAL_NO_ADR;
-            byte data_length = 5;
+            byte func_code = 16;
+            byte adr = SERIAL_NO_ADR;
+            byte num_regs = 5;
             byte address = 0;
             bool success = false;
             byte n = 0;
@@ -1233,7 +1233,7 @@ namespace CDPM_CFG
             {
                 Add2Status("------ Set CDPMB Serial No ------");
                 // The admin key leads the payload high byte first, then the 7 serial chars and a
-                // space, 10 bytes in the 5 registers counted by data_length.
+                // space, 10 bytes in the 5 registers counted by num_regs.
                 sscmd += ((char)(ADMIN_KEY >> 8)).ToString();
                 sscmd += ((char)(ADMIN_KEY & 0xFF)).ToString();
 
@@ -1255,7 +1255,7 @@ namespace CDPM_CFG
                     sscmd += " "; // byte 49
 
                     //modbus cmd 16 is actually a write multiple registers cmd
-                    sscmd = F16_cmd(modbus_cmd, data_length, sscmd, 40);
+                    sscmd = F16_cmd(adr, num_regs, sscmd, 40);
 
                     if (sscmd.Length > 2)
                     {
@@ -1263,12 +1263,12 @@ namespace CDPM_CFG
                         {
                             // A write-multiple reply is 6 bytes plus check chars, so shorter
                             // replies are not taken as success even with a matching address.
-                            if (sscmd.Length > 6 && sscmd[0] == address && sscmd[1] == slave_address)
+                            if (sscmd.Length > 6 && sscmd[0] == address && sscmd[1] == func_code)
                             {
                                 labelsuccess.Text = "Success";
                                 success = true;
                             }
-                            else if (sscmd[1] == (ushort)(slave_address | 128))
+                            else if (sscmd[1] == (ushort)(func_code | 128))
                             {
                                 labelsuccess.Text = "FAILED ... MODBUS error";
                                 show_modbus_error(sscmd);

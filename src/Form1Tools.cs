@@ -186,7 +186,7 @@ namespace CDPM_CFG
                     }
 
                     //
-                    // Model Number
+                    // Scale Factors
                     //
                     if (!populate_parameters_modbus(true))
                     {
@@ -288,7 +288,7 @@ namespace CDPM_CFG
                 while ((i++ < repeat) && (!stop_test))
                 {
                     //
-                    // Model Number
+                    // Scale Factors
                     //
                     if (!populate_parameters_versalent(false))
                     {
@@ -375,10 +375,10 @@ namespace CDPM_CFG
                 // The average is elapsed time divided by completed iterations × calls per
                 // iteration. For example, 4500 ms over 100 iterations × 9 calls gives 5 ms, using
                 // integer division.
-                int average_ms = (Convert.ToInt32(tbcomplete.Text) * numberofsvccalls);
+                int total_calls = (Convert.ToInt32(tbcomplete.Text) * numberofsvccalls);
                 // Prevents a divide-by-zero when no iteration completed.
-                if (average_ms == 0) { average_ms = 1; }
-                lbTestErrors.Items.Add("Average command execution time = " + (stopWatch.ElapsedMilliseconds / average_ms).ToString() + " ms");
+                if (total_calls == 0) { total_calls = 1; }
+                lbTestErrors.Items.Add("Average command execution time = " + (stopWatch.ElapsedMilliseconds / total_calls).ToString() + " ms");
             }
             catch (Exception ex)
             {
@@ -787,7 +787,7 @@ namespace CDPM_CFG
             string resp = "";
             ushort crc = 0;
             int i = 0;
-            byte reg = 0x10;
+            byte func_code = 0x10;
             byte startreg = 5;
             byte num_regs = 2;
             // Each Modbus register is two bytes, so the float's 2 registers give a byte count of 4.
@@ -802,7 +802,7 @@ namespace CDPM_CFG
                 // Windows. They are sent in that order.
                 b = BitConverter.GetBytes(bri);
                 outstr += (char)get_address(tbAddress.Text);
-                outstr += (char)reg;
+                outstr += (char)func_code;
                 outstr += (char)0;
                 outstr += (char)startreg;
                 outstr += (char)0;
@@ -832,12 +832,12 @@ namespace CDPM_CFG
                     {
                         // Success requires the reply to echo both the address and the function
                         // code.
-                        if ((resp[0] == outstr[0]) && (resp[1] == reg))
+                        if ((resp[0] == outstr[0]) && (resp[1] == func_code))
                         {
                             labelsuccess.Text = "Success";
                             labelp3.Text = trackBarBrightness.Value.ToString();
                         }
-                        else if (resp[1] == (reg | 0x80))
+                        else if (resp[1] == (func_code | 0x80))
                         {
                             labelsuccess.Text = "FAILED ... MODBUS error";
                             show_modbus_error(resp);
