@@ -24,7 +24,6 @@ namespace CDPM_CFG
                 graphic.DrawLine(pen, groupBoxConfig.Width - 2, 1, groupBoxConfig.Width - 2, groupBoxConfig.Height - 2);
                 graphic.DrawLine(pen, 1, groupBoxConfig.Height - 2, groupBoxConfig.Width - 2, groupBoxConfig.Height - 2);
 
-                pen.Width = 2;
                 // Each bracket is a vertical bar 27 pixels left of the applied box, spanning from
                 // its vertical middle (Top + 12) down to the middle of the matching display box.
                 graphic.DrawLine(pen, textBoxLowApplied.Left - 27, textBoxLowApplied.Top + 12, textBoxLowApplied.Left - 27, textBoxDisplayLow.Top + 12);
@@ -37,7 +36,6 @@ namespace CDPM_CFG
                 graphic.DrawLine(pen, textBoxHighApplied.Left - 27, textBoxHighApplied.Top + 12, textBoxHighApplied.Left - 5, textBoxHighApplied.Top + 12);
                 graphic.DrawLine(pen, textBoxHighApplied.Left - 27, textBoxDisplayHigh.Top + 12, textBoxHighApplied.Left - 5, textBoxDisplayHigh.Top + 12);
 
-                pen.Width = 2;
                 // All three lines meet at the vertical centre of the Calculate button's left edge,
                 // so moving that button moves all three joins.
                 graphic.DrawLine(pen, textBoxPrescale.Left + textBoxPrescale.Width, textBoxPrescale.Top + textBoxPrescale.Height / 2, buttonCalculate.Left, buttonCalculate.Top + buttonCalculate.Height / 2);
@@ -158,12 +156,9 @@ namespace CDPM_CFG
             {
                 Graphics graphic = CreateGraphics();
                 Pen pen = new Pen(Color.Black, 4);
-                Pen pen2 = new Pen(Color.Black, 2);
-                pen.Width = 4;
                 DrawBorder(groupBoxCommand, graphic, pen);
                 DrawBorder(gbSerial, graphic, pen);
                 pen.Dispose();
-                pen2.Dispose();
                 graphic.Dispose();
             }
             catch (Exception excep)
@@ -302,10 +297,8 @@ namespace CDPM_CFG
         {
             try
             {
-                Modbus param = new Modbus();
-                // The four range fields are read from the device over Modbus. The returned object
-                // replaces the one created on the line above.
-                param = get_user_entries_modbus(true);
+                // The four range fields are read from the device over Modbus.
+                Modbus param = get_user_entries_modbus(true);
                 textBoxLowApplied.Text = param.lowApplied;
                 textBoxHighApplied.Text = param.highApplied;
                 textBoxDisplayLow.Text = param.displayLow;
@@ -462,8 +455,7 @@ namespace CDPM_CFG
         {
             try
             {
-                Modbus param = new Modbus();
-                param = get_user_factors_modbus(true);
+                Modbus param = get_user_factors_modbus(true);
                 // The fixed format always gives at least 9 characters, with 7 decimal places, and
                 // Substring(0, 9) cuts it to 9. Example: 1.5 gives "1.5000000", and 12.5 gives
                 // "12.500000".
@@ -622,7 +614,7 @@ namespace CDPM_CFG
                     for (i = 0; i < special_chars.Length; i++)
                     {
                         found = false;
-                        if ((Convert.ToChar(s[j]) == '.') || (Convert.ToChar(s[j]) == special_chars[i]))
+                        if ((s[j] == '.') || (s[j] == special_chars[i]))
                         {
                             found = true;
                             break;
@@ -636,7 +628,7 @@ namespace CDPM_CFG
                     }
                     else
                     {
-                        if (Convert.ToChar(s[j]) == '.')
+                        if (s[j] == '.')
                         {
                             result.period_count++;
                         }
@@ -668,7 +660,6 @@ namespace CDPM_CFG
             string result = "";
             string s = "";
             byte READ_HOLD_REGS_Fn = 4;
-            byte VERSION_ADR = FIRMWARE_VERS_ADR;
             byte NO_OF_READ_REGS_Lo = 6;
             byte addr = 0;
             try
@@ -682,7 +673,7 @@ namespace CDPM_CFG
                 Add2Status("------ Get CDPMB Version ------");
                 // This reads 6 registers (12 bytes) starting at FIRMWARE_VERS_ADR with function 4.
                 // The reply is <addr><fn><bytecount><data...><check chars>.
-                s = F4_cmd(addr, VERSION_ADR, NO_OF_READ_REGS_Lo, true);
+                s = F4_cmd(addr, FIRMWARE_VERS_ADR, NO_OF_READ_REGS_Lo, true);
                 if (s.Length > 2)
                 {
                     // The check characters are validated before any field of the frame is trusted.
@@ -955,7 +946,6 @@ namespace CDPM_CFG
             string result = "";
             string retstr = "";
             byte READ_HOLD_REGS_Fn = 4;
-            byte CDPMB_CAL_ZERO = FACTORY_ZERO;
             int index = 0;
             byte addr = 0;
             byte NO_OF_READ_REGS_Lo = 2;
@@ -967,7 +957,7 @@ namespace CDPM_CFG
                 addr = get_address(tbAddress.Text);
                 // Reads 2 registers (4 bytes) at FACTORY_ZERO. This path does not reject address
                 // 0.
-                retstr = F4_cmd(addr, CDPMB_CAL_ZERO, NO_OF_READ_REGS_Lo, true);
+                retstr = F4_cmd(addr, FACTORY_ZERO, NO_OF_READ_REGS_Lo, true);
 
                 if (retstr.Length > 0)
                 {
@@ -1127,7 +1117,6 @@ namespace CDPM_CFG
         private Modbus get_user_factors_modbus(bool show_label)
         {
             string result = "";
-            byte WRITE_HOLD_REGS_Fn = SCALE_PRE_POST_ADR;
             byte READ_HOLD_REGS_Fn = 4;
             byte NO_OF_READ_REGS_Lo = 6;
             int index = 0;
@@ -1145,7 +1134,7 @@ namespace CDPM_CFG
                     return param;
                 }
                 // Reads 6 registers (12 bytes) at SCALE_PRE_POST_ADR: three 4-byte floats.
-                result = F4_cmd(addr, WRITE_HOLD_REGS_Fn, NO_OF_READ_REGS_Lo, true);
+                result = F4_cmd(addr, SCALE_PRE_POST_ADR, NO_OF_READ_REGS_Lo, true);
 
                 if (result.Length > 4)
                 {
@@ -1227,7 +1216,6 @@ namespace CDPM_CFG
             string msgstr = "";
             string retstr = "";
             byte WRITE_HOLD_REGS_Fn = 16;
-            byte SCALE_PRE_POST_ADR_Hi = SCALE_PRE_POST_ADR;
             byte NO_OF_WRITE_REGS_Lo = 7;
             byte[] binData = new byte[4];
             float pre_value = 0;
@@ -1274,7 +1262,7 @@ namespace CDPM_CFG
                         msgstr += "\0";
                     }
 
-                    retstr = F16_cmd(SCALE_PRE_POST_ADR_Hi, NO_OF_WRITE_REGS_Lo, msgstr, 70);
+                    retstr = F16_cmd(SCALE_PRE_POST_ADR, NO_OF_WRITE_REGS_Lo, msgstr, 70);
                     if (retstr.Length > 4)
                     {
                         if (validate_check_chars(retstr))
@@ -1317,7 +1305,6 @@ namespace CDPM_CFG
             string result = "";
             string retstr = "";
             byte READ_HOLD_REGS_Fn = 4;
-            byte CDPMB_FACTORY_SCALE = FACTORY_SCALE;
             int index = 0;
             byte addr = 0;
             byte NO_OF_READ_REGS_Lo = 2;
@@ -1334,7 +1321,7 @@ namespace CDPM_CFG
                 }
                 // Reads 2 registers (4 bytes) holding the factory scale as one float. The frame
                 // layout is the same as for the factory zero read.
-                retstr = F4_cmd(addr, CDPMB_FACTORY_SCALE, NO_OF_READ_REGS_Lo, true);
+                retstr = F4_cmd(addr, FACTORY_SCALE, NO_OF_READ_REGS_Lo, true);
 
                 if (retstr.Length > 0)
                 {

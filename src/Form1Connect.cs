@@ -135,7 +135,7 @@ namespace CDPM_CFG
                         if (!connected && !disableBroadcastToolStripMenuItem.Checked)  //if connection fails then also try the broadcast address
                         {
                             Add2Status("Attempt Connection at Broadcast Address = 0xFF");
-                            result = connect_modbus_protocol((byte)255);
+                            result = connect_modbus_protocol(255);
                             connected = result.connection_result;
                             if (connected)
                             {       //connect @ broadcast address 0xFF so display found CDPM address 

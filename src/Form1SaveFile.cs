@@ -121,13 +121,13 @@ namespace CDPM_CFG
                 // appears in the file listing below.
                 bytestring = BitConverter.GetBytes(System.Convert.ToSingle(textBoxScale.Text));
                 for (int k = 0; k < 4; k++)
-                    msg[i++] = (byte)bytestring[k];
+                    msg[i++] = bytestring[k];
                 bytestring = BitConverter.GetBytes(System.Convert.ToSingle(textBoxPrescale.Text));
                 for (int k = 0; k < 4; k++)
-                    msg[i++] = (byte)bytestring[k];
+                    msg[i++] = bytestring[k];
                 bytestring = BitConverter.GetBytes(System.Convert.ToSingle(textBoxPostscale.Text));
                 for (int k = 0; k < 4; k++)
-                    msg[i++] = (byte)bytestring[k];
+                    msg[i++] = bytestring[k];
 
                 msg[i++] = (byte)0x00;
                 // The low volatility byte is 1 (nonvolatile) for the first CRC, which covers bytes
@@ -260,10 +260,9 @@ namespace CDPM_CFG
         {
             try
             {
-                string outstr = s;
                 Byte[] info;
 
-                info = new System.Text.UTF8Encoding(true).GetBytes(outstr);
+                info = new System.Text.UTF8Encoding(true).GetBytes(s);
                 fs.Write(info, 0, info.Length);
             }
             catch (System.Exception ex)
@@ -341,7 +340,7 @@ namespace CDPM_CFG
                 {
                     lblAddress.Text = "Unit Address:";
                     tbAddress.MaxLength = 3;
-                    lblAddress.Left = (int)238;
+                    lblAddress.Left = 238;
                     if (tbAddress.Text.Length > 0)
                     {
                         // The box still holds the text in the old mode here, so it is parsed as
@@ -354,7 +353,7 @@ namespace CDPM_CFG
                 else
                 {
                     lblAddress.Text = "Unit Address: 0x";
-                    lblAddress.Left = (int)230;
+                    lblAddress.Left = 230;
                     tbAddress.MaxLength = 2;
 
                     // Switching to hex formats the decimal value as two hex digits. If the text
@@ -367,7 +366,7 @@ namespace CDPM_CFG
                 if (tbAddress.Text.Trim() == "")
                 {
                     lblAddress.Text = "No Address";
-                    lblAddress.Left = (int)238;
+                    lblAddress.Left = 238;
                 }
             }
             catch (System.Exception)

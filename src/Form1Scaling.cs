@@ -906,10 +906,8 @@ namespace CDPM_CFG
                 double scale, preoffset;
                 double low_range = 0;
                 double high_range = 0;
-                int index;
                 string sDisplayvalue = "";
 
-                index = comboBoxHWrange.SelectedIndex;
                 low_range = rlim.GetLowLimit(this.comboBoxHWrange.SelectedIndex);
                 high_range = rlim.GetHighLimit(this.comboBoxHWrange.SelectedIndex);
 
@@ -1139,21 +1137,21 @@ namespace CDPM_CFG
 
                             if(!double.TryParse(scale, out send))
                                 mismatch[0] = true;
-                            if (!double.TryParse(parameters_returned[0].ToString(), out returned))
+                            if (!double.TryParse(parameters_returned[0], out returned))
                                 mismatch[0] = true;
                             if (Math.Abs(send - returned) > 0.0001)
                                 mismatch[0] = true;
 
                             if (!double.TryParse(preoffset, out send))
                                 mismatch[1] = true;
-                            if (!double.TryParse(parameters_returned[1].ToString(), out returned))
+                            if (!double.TryParse(parameters_returned[1], out returned))
                                 mismatch[1] = true;
                             if (Math.Abs(send - returned) > 0.0001)
                                 mismatch[1] = true;
 
                             if (!double.TryParse(postoffset, out send))
                                 mismatch[2] = true;
-                            if (!double.TryParse(parameters_returned[2].ToString(), out returned))
+                            if (!double.TryParse(parameters_returned[2], out returned))
                                 mismatch[2] = true;
                             if (Math.Abs(send - returned) > 0.0001)
                                 mismatch[2] = true;

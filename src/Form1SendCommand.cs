@@ -382,7 +382,7 @@ namespace CDPM_CFG
                                 labelsuccess.Text = "Success";
                                 success = true;
                             }
-                            else if (sscmd[1] == (ushort)(func_code | 128))
+                            else if (sscmd[1] == (func_code | 128))
                             {
                                 labelsuccess.Text = "FAILED ... MODBUS error";
                                 show_modbus_error(sscmd);
@@ -501,7 +501,7 @@ namespace CDPM_CFG
                                     {
                                         labelsuccess.Text = "Success";
                                     }
-                                    else if (sscmd[1] == (ushort)(func_code | 128))
+                                    else if (sscmd[1] == (func_code | 128))
                                     {
                                         labelsuccess.Text = "FAILED ... MODBUS error";
                                         show_modbus_error(sscmd);
@@ -616,7 +616,7 @@ namespace CDPM_CFG
                                     {
                                         labelsuccess.Text = "Success";
                                     }
-                                    else if (sscmd[1] == (ushort)(func_code | 128))
+                                    else if (sscmd[1] == (func_code | 128))
                                     {
                                         labelsuccess.Text = "FAILED ... MODBUS error";
                                         show_modbus_error(sscmd);
@@ -1166,7 +1166,7 @@ namespace CDPM_CFG
                                         labelsuccess.Text = "Success";
                                     }
                                 }
-                                else if (ss[1] == (byte)(func_code | 128))
+                                else if (ss[1] == (func_code | 128))
                                 {
                                     labelsuccess.Text = "FAILED .. Modbus Error";
                                     show_modbus_error(ss);
@@ -1268,7 +1268,7 @@ namespace CDPM_CFG
                                 labelsuccess.Text = "Success";
                                 success = true;
                             }
-                            else if (sscmd[1] == (ushort)(func_code | 128))
+                            else if (sscmd[1] == (func_code | 128))
                             {
                                 labelsuccess.Text = "FAILED ... MODBUS error";
                                 show_modbus_error(sscmd);
@@ -1390,20 +1390,20 @@ namespace CDPM_CFG
                         {
                             // The first field is cut to 6 chars; a shorter field makes Substring
                             // throw, which ends in the catch.
-                            textBoxParam1.Text = retlist[0].ToString().Substring(0, 6);
+                            textBoxParam1.Text = retlist[0].Substring(0, 6);
 
                             if (retlist.Count > 1)
                             {
-                                textBoxParam2.Text = retlist[1].ToString();
+                                textBoxParam2.Text = retlist[1];
                             }
 
                             if (retlist.Count > 2)
                             {
-                                textBoxParam3.Text = retlist[2].ToString();
+                                textBoxParam3.Text = retlist[2];
                             }
                             if (retlist.Count > 3)
                             {
-                                labelp4.Text = "DAC: " + retlist[3].ToString();
+                                labelp4.Text = "DAC: " + retlist[3];
                             }
                         }
                     }

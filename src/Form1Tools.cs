@@ -768,7 +768,6 @@ namespace CDPM_CFG
                 Graphics g = this.CreateGraphics();
                 
                 Pen p = new Pen(Color.Black, 4);
-                p.Width = 4;
 
                 DrawBorder(gbSerial, g, p);
                 p.Dispose();
@@ -872,7 +871,7 @@ namespace CDPM_CFG
             int brightness=0;
             string resp = "";
             ushort crc = 0;
-            float get_bri = (float)5.53;
+            float get_bri = 5.53f;
             byte[] b = new byte[4];
 
             try
@@ -1306,7 +1305,7 @@ namespace CDPM_CFG
 
                             // Any unit answers at the broadcast address 0xFF with its own address
                             // in byte 0 of the reply.
-                            result = connect_modbus_protocol((byte)255);
+                            result = connect_modbus_protocol(255);
                             if (result.connection_result)
                             {
                                 radHex.Checked = true;
