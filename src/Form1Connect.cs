@@ -92,11 +92,11 @@ namespace CDPM_CFG
             {
                 switch (cboProtocol.SelectedIndex)
                 {
-                    case 0:
+                    case (int)protocol.NONE:
                         System.Windows.Forms.MessageBox.Show("Error .. must choose a Protocol before attempting to connect");
                         break;
 
-                    case 1:  //Versalent
+                    case (int)protocol.PRINOVAN:  //Versalent
                         connected = connect_versalent_protocol(tbAddress.Text);
                         // Proprietary protocol fallback order: typed address, then "0" (broadcast,
                         // if allowed), then no address at all. The no-address try runs even when
@@ -119,8 +119,8 @@ namespace CDPM_CFG
                         }
                         break;
 
-                    case 2:   //Modbus RTU
-                    case 3:   //Modbus ASCII
+                    case (int)protocol.MODBUSRTU:   //Modbus RTU
+                    case (int)protocol.MODBUSASCII:   //Modbus ASCII
 
                         tbAddress.Text = tbAddress.Text.Trim();
                         cdpm_address = get_address(tbAddress.Text);
@@ -162,7 +162,7 @@ namespace CDPM_CFG
 
                     // SelectedIndex 1 is the proprietary protocol. Indexes 2 and 3 (RTU and ASCII)
                     // share the Modbus readers.
-                    if (cboProtocol.SelectedIndex == 1)   //Versalent
+                    if (cboProtocol.SelectedIndex == (int)protocol.PRINOVAN)   //Versalent
                     {
                         populate_parameters_versalent(true);
                         get_model_prinovan(true);
@@ -228,7 +228,7 @@ namespace CDPM_CFG
                 // the previous address.
                 CDPM_address = 0;
 
-                if (cboProtocol.SelectedIndex == 1)     //Versalent uses 255 decimal instead of FF as CDPM Broadcast address
+                if (cboProtocol.SelectedIndex == (int)protocol.PRINOVAN)     //Versalent uses 255 decimal instead of FF as CDPM Broadcast address
                 {
                     if (radHex.Checked)               //if Radio Hex Selected then convert/use HEX
                     {
@@ -563,7 +563,7 @@ namespace CDPM_CFG
                 cmd += ((char)0x00).ToString();
                 cmd += ((char)regcount).ToString();   //b8  to read
 
-                if (cboProtocol.SelectedIndex == 2) //Modbus RTU
+                if (cboProtocol.SelectedIndex == (int)protocol.MODBUSRTU) //Modbus RTU
                 {
                     crc = getCRC16(cmd);
                     // The RTU CRC is appended low byte first, unlike the big-endian register
@@ -582,7 +582,7 @@ namespace CDPM_CFG
                     serialPort1.Open();
                 serialPort1.ReadExisting();   //clear out read buffers
 
-                if (cboProtocol.SelectedIndex == 2) //Modbus RTU
+                if (cboProtocol.SelectedIndex == (int)protocol.MODBUSRTU) //Modbus RTU
                 {
                     serialPort1.Write(cmd);
                     if (show_labels)
@@ -646,7 +646,7 @@ namespace CDPM_CFG
                 command += ((char)startreg).ToString();
                 command += reg_value;              //2 bytes reg value --  hi then lo      
 
-                if (cboProtocol.SelectedIndex == 2) //Modbus RTU
+                if (cboProtocol.SelectedIndex == (int)protocol.MODBUSRTU) //Modbus RTU
                 {
                     crc = getCRC16(command);
                     command += ((char)(crc & 0xFF)).ToString();
@@ -663,7 +663,7 @@ namespace CDPM_CFG
                     serialPort1.Open();
                 serialPort1.ReadExisting();   //clear out read buffers
 
-                if (cboProtocol.SelectedIndex == 2) //Modbus RTU
+                if (cboProtocol.SelectedIndex == (int)protocol.MODBUSRTU) //Modbus RTU
                 {
                     serialPort1.Write(command);
                     Add2Status("Sent " + hex2ASCII(command, hex_style.SHOW_ALL_HEX));

@@ -225,7 +225,7 @@ namespace CDPM_CFG
                 // Index 2 selects binary RTU framing with a CRC-16 sent low byte first. Every
                 // other index uses ASCII framing with an LRC over the binary frame, which is then
                 // converted to text.
-                if (cboProtocol.SelectedIndex == 2)
+                if (cboProtocol.SelectedIndex == (int)protocol.MODBUSRTU)
                 {
                     crc = getCRC16(send_data);
                     send_data += ((char)(crc & 0xFF)).ToString();
@@ -245,7 +245,7 @@ namespace CDPM_CFG
                 // Flushes leftover input before writing so the reply parser starts at the address
                 // byte.
                 serialPort1.ReadExisting();
-                if (cboProtocol.SelectedIndex == 2)
+                if (cboProtocol.SelectedIndex == (int)protocol.MODBUSRTU)
                 {
                     serialPort1.Write(send_data);
                     Add2Status("Sent " + hex2ASCII(send_data, hex_style.SHOW_ALL_HEX));

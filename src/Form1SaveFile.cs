@@ -402,7 +402,7 @@ namespace CDPM_CFG
                         adr = int.Parse(tbAddress.Text);
                         // For Modbus, decimal addresses above 247 are cut to their first two
                         // digits, e.g. "300" becomes "30".
-                        if (adr > 247 && cboProtocol.SelectedIndex >= 2)
+                        if (adr > 247 && cboProtocol.SelectedIndex >= (int)protocol.MODBUSRTU)
                         {
                             System.Windows.Forms.MessageBox.Show("Lowest-Highest allowed addresses 1-247");
                             tbAddress.Text = tbAddress.Text.Substring(0, 2);
@@ -413,7 +413,7 @@ namespace CDPM_CFG
                         lblAddress.Text = "Unit Address: 0x";
                         lblAddress.Left = 230;
                         adr = get_address(tbAddress.Text);
-                        if (adr > 247 && cboProtocol.SelectedIndex >= 2)
+                        if (adr > 247 && cboProtocol.SelectedIndex >= (int)protocol.MODBUSRTU)
                         {
                             System.Windows.Forms.MessageBox.Show("Highest allowed (hex) address is 0xF7");
                             // In hex mode an address above 0xF7 is cut to its first digit, e.g.
@@ -424,7 +424,7 @@ namespace CDPM_CFG
 
                     // For the proprietary protocol an address above 247 is allowed, and it means
                     // no address byte is sent, which the label shows.
-                    if (adr > 247 && cboProtocol.SelectedIndex == 1)
+                    if (adr > 247 && cboProtocol.SelectedIndex == (int)protocol.PRINOVAN)
                     {
                         lblAddress.Text = "No Address:";
                         lblAddress.Left = 245;
@@ -459,7 +459,7 @@ namespace CDPM_CFG
         {
             try
             {
-                if (cboProtocol.SelectedIndex > 0)
+                if (cboProtocol.SelectedIndex > (int)protocol.NONE)
                 {
                     // enable commands not enabled on start since protocol not chosen
                     groupBoxCommand.Enabled = true;

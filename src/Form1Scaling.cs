@@ -162,7 +162,7 @@ namespace CDPM_CFG
                             this.labelsuccess.Text = "Success";
                             // The protocol combo lists the Modbus modes from index 2, so prot 0
                             // selects index 2 and prot 1 selects index 3.
-                            this.cboProtocol.SelectedIndex = prot + 2;
+                            this.cboProtocol.SelectedIndex = prot + (int)protocol.MODBUSRTU;
                         }
                         else
                         {
@@ -1206,7 +1206,7 @@ namespace CDPM_CFG
                 return;
             }
             // Protocol index 1 uses the text protocol. Every other index uses Modbus.
-            if (this.cboProtocol.SelectedIndex == 1)
+            if (this.cboProtocol.SelectedIndex == (int)protocol.PRINOVAN)
                 sendbtn_prinovan();
             else
                 sendbtn_modbus();

@@ -808,7 +808,7 @@ namespace CDPM_CFG
                     return;
                 }
 
-                if (cboProtocol.SelectedIndex == 0)
+                if (cboProtocol.SelectedIndex == (int)protocol.NONE)
                 {
                     MessageBox.Show("Must choose a protocol first");
                     return;

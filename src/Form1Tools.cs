@@ -131,7 +131,7 @@ namespace CDPM_CFG
             try
             {
                 //versalent
-                if (cboProtocol.SelectedIndex == 1)
+                if (cboProtocol.SelectedIndex == (int)protocol.PRINOVAN)
                 {
                     run_versalent_tests();
                 }
@@ -362,7 +362,7 @@ namespace CDPM_CFG
 
                 // These are the service calls made per test iteration: 8 for Versalent and 9 for
                 // Modbus. They are used only as the divisor.
-                if (cboProtocol.SelectedIndex==1)
+                if (cboProtocol.SelectedIndex == (int)protocol.PRINOVAN)
                 {
                     numberofsvccalls = 8;
                 }
@@ -602,7 +602,7 @@ namespace CDPM_CFG
 
         private void textMsgTestsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (cboProtocol.SelectedIndex == 1)
+            if (cboProtocol.SelectedIndex == (int)protocol.PRINOVAN)
             {
                 test_leds_versalent();
             }
@@ -960,13 +960,13 @@ namespace CDPM_CFG
             // Protocol index 1 is Versalent and 2 or higher is Modbus. Index 0 writes nothing.
             if (CDPM_connected)
             {
-                if (cboProtocol.SelectedIndex == 1)
+                if (cboProtocol.SelectedIndex == (int)protocol.PRINOVAN)
                 {
 
                     set_defaults_versalent();
                 }
 
-                if (cboProtocol.SelectedIndex >= 2)
+                if (cboProtocol.SelectedIndex >= (int)protocol.MODBUSRTU)
                 {
 
                     set_defaults_modbus();
@@ -1349,7 +1349,7 @@ namespace CDPM_CFG
         {
             stop_nuclear = false;
             stop_searching = false;
-            if (cboProtocol.SelectedIndex == 1)
+            if (cboProtocol.SelectedIndex == (int)protocol.PRINOVAN)
             {
                 recover_versalent();
             }

@@ -25,7 +25,7 @@ namespace CDPM_CFG
             bool status = false;
             try
             {
-                if (cboProtocol.SelectedIndex == 2)  //RTU
+                if (cboProtocol.SelectedIndex == (int)protocol.MODBUSRTU)  //RTU
                     status = check_modbus_crc(recstr);
                 else
                     status = check_modbus_lrc(recstr);
