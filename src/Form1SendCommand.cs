@@ -1056,7 +1056,7 @@ namespace CDPM_CFG
 
             try
             {
-                if (sub_function == 0)
+                if (sub_function == (int)diag_cmd.RETURN_QUERY_REG)
                 {
                     Add2Status("------ Get CDPM Return Query Reg ------");
                 }

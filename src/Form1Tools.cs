@@ -253,7 +253,7 @@ namespace CDPM_CFG
                     //
                     // Get Diag - Return Query Data
                     //
-                    if (get_diag_register(0, 0x21).IndexOf("FAILED") >= 0)
+                    if (get_diag_register((int)diag_cmd.RETURN_QUERY_REG, 0x21).IndexOf("FAILED") >= 0)
                     {
                         Add2Errors("Error query return diagnostic .. unit" + tbAddress.Text);
                         test_error_count++;

@@ -11,24 +11,24 @@ namespace CDPM_CFG
         public UInt16 GetCRC16(byte[] data, int len)
         {
             int i, j;
-            UInt16 hh = 0xFFFF;
+            UInt16 crc = 0xFFFF;
 
             for (i = 0; i < len; i++)
             {
-                hh = (UInt16)(hh ^ data[i]);
+                crc = (UInt16)(crc ^ data[i]);
                 for (j = 0; j < 8; j++)
                 {
-                    if ((hh & 0x0001) == 0x01)
+                    if ((crc & 0x0001) == 0x01)
                     {
-                        hh = (UInt16)((hh >> 1) ^ 0xA001);
+                        crc = (UInt16)((crc >> 1) ^ 0xA001);
                     }
                     else
                     {
-                        hh = (UInt16)(hh >> 1);
+                        crc = (UInt16)(crc >> 1);
                     }
                 }
             }
-            return hh;
+            return crc;
         }
     }
 }
