@@ -2,7 +2,7 @@
 """Stand-in for the CDPM digital panel meter (a device: it is not rebuilt, only stood in for).
 
 It sits on the far end of the pty pair that stubs/run joins with socat, and answers the text
-protocol and Modbus RTU / ASCII as shared/design.md section 6 sets out, from its own settings:
+protocol and Modbus RTU / ASCII in the frames the program sends, from its own settings:
 what it is sent is kept, and what it answers is made from what it keeps.
 
 usage: meter.py PTY [--address N] [--input V] [--state FILE] [--reset FILE]
