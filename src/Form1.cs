@@ -967,8 +967,7 @@ namespace CDPM_CFG
                         {
                             if (retstr[1] == READ_HOLD_REGS_Fn)
                             {
-                                index = 0;
-                                for (; index < 4; index++)
+                                for (index = 0; index < 4; index++)
                                 {
                                     // The 4 data bytes start after the 3-byte header. BitConverter
                                     // uses the machine's native byte order, so the bytes are taken
@@ -1146,8 +1145,7 @@ namespace CDPM_CFG
                             // plus check characters.
                             if (result.Length > 15)
                             {
-                                index = 0;
-                                for (; index < 4; index++)
+                                for (index = 0; index < 4; index++)
                                 {
                                     // The floats are read as scale at offset 3, preoffset at 7 and
                                     // postoffset at 11, the same order set_user_factors_modbus
@@ -1155,14 +1153,12 @@ namespace CDPM_CFG
                                     binData[index] = (byte)result[index + 3];
                                 }
                                 param.scale_factor = System.BitConverter.ToSingle(binData, 0);
-                                index = 0;
-                                for (; index < 4; index++)
+                                for (index = 0; index < 4; index++)
                                 {
                                     binData[index] = (byte)result[index + 7];
                                 }
                                 param.preoffset = System.BitConverter.ToSingle(binData, 0);
-                                index = 0;
-                                for (; index < 4; index++)
+                                for (index = 0; index < 4; index++)
                                 {
                                     binData[index] = (byte)result[index + 11];
                                 }
@@ -1331,8 +1327,7 @@ namespace CDPM_CFG
                         {
                             if (retstr[1] == READ_HOLD_REGS_Fn)
                             {
-                                index = 0;
-                                for (; index < 4; index++)
+                                for (index = 0; index < 4; index++)
                                 {
                                     binData[index] = (byte)retstr[index + 3];
                                 }
