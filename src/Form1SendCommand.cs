@@ -148,7 +148,7 @@ namespace CDPM_CFG
             bool binary_add = false;
             byte binary_address = 0;
             int val = 0;
-            string adds = "";
+            string interface_code = "";
             bool success = false;
 
             try
@@ -175,17 +175,17 @@ namespace CDPM_CFG
                 val = comboParam.SelectedIndex;
                 if (val < 2)
                 {
-                    adds = "";
+                    interface_code = "";
                     if (val == 0)
                     {
-                        adds = "2";
+                        interface_code = "2";
                     }
                     if (val == 1)
                     {
-                        adds = "4";
+                        interface_code = "4";
                     }
 
-                    sscmd += "F" + COMMAND_KEY + "I" + "_" + adds + "^";
+                    sscmd += "F" + COMMAND_KEY + "I" + "_" + interface_code + "^";
 
                     if (!serialPort1.IsOpen)
                     {
