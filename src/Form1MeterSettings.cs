@@ -1029,7 +1029,7 @@ namespace CDPM_CFG
                         send_data += ((char)(temp_adr)).ToString();
                         send_addr = true;
                     }
-                    send_data = send_data + "F6475S_" + textBoxParam1.Text + "^";
+                    send_data = send_data + "F" + COMMAND_KEY + "S_" + textBoxParam1.Text + "^";
 
                     if (!serialPort1.IsOpen)
                     {
@@ -1202,7 +1202,7 @@ namespace CDPM_CFG
                         send_data += ((char)(temp_adr)).ToString();
                         send_addr = true;
                     }
-                    send_data = send_data + "F6475Z_" + textBoxParam1.Text + "^";
+                    send_data = send_data + "F" + COMMAND_KEY + "Z_" + textBoxParam1.Text + "^";
 
                     if (!serialPort1.IsOpen)
                     {
@@ -1387,7 +1387,7 @@ namespace CDPM_CFG
                     send_data += ((char)(temp_adr)).ToString();
                     send_addr = true;
                 }
-                send_data += "F6475R_";
+                send_data += "F" + COMMAND_KEY + "R_";
                 send_data = send_data + ((char)(comboParam.SelectedIndex)).ToString() + "^";
                 if (!serialPort1.IsOpen)
                 {
