@@ -462,7 +462,7 @@ namespace CDPM_CFG
             this.buttonSendCmd.Location = new System.Drawing.Point(290, 28);
             this.buttonSendCmd.Size = new System.Drawing.Size(70, 25);
             this.buttonSendCmd.Text = "Send";
-            this.buttonSendCmd.Click += new System.EventHandler(this.button1_Click_1);
+            this.buttonSendCmd.Click += new System.EventHandler(this.buttonSendCmd_Click);
             // labelsuccess
             this.labelsuccess.Name = "labelsuccess";
             this.labelsuccess.Location = new System.Drawing.Point(20, 60);
@@ -479,7 +479,7 @@ namespace CDPM_CFG
             this.btnClearCounters.Location = new System.Drawing.Point(270, 170);
             this.btnClearCounters.Size = new System.Drawing.Size(95, 25);
             this.btnClearCounters.Text = "Clear Counters";
-            this.btnClearCounters.Click += new System.EventHandler(this.button7_Click);
+            this.btnClearCounters.Click += new System.EventHandler(this.btnClearCounters_Click);
             // btnListen
             this.btnListen.Name = "btnListen";
             this.btnListen.Location = new System.Drawing.Point(270, 200);

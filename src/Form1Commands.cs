@@ -6,7 +6,7 @@ namespace CDPM_CFG
     public partial class Form1 : Form
     {
         /// <summary>
-        /// Command names in the order button1_Click_1 and runit switch on. The first 12 are for
+        /// Command names in the order buttonSendCmd_Click and runit switch on. The first 12 are for
         /// every user; 12 to 21 need administrator access.
         /// </summary>
         private string[] command_names = {

@@ -796,7 +796,7 @@ namespace CDPM_CFG
         /// Every command needs a connected meter and a chosen protocol; index 0 of the protocol
         /// list means none chosen.
         /// </summary>
-        private void button1_Click_1(object sender, EventArgs e)
+        private void buttonSendCmd_Click(object sender, EventArgs e)
         {
             byte address = 0;
 

@@ -1070,7 +1070,7 @@ namespace CDPM_CFG
             runit();
         }
 
-        private void button7_Click(object sender, EventArgs e)
+        private void btnClearCounters_Click(object sender, EventArgs e)
         {
             get_diag_register(10, 0);
             comboCommand.SelectedIndex = 9;
